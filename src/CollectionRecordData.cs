@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class CollectionRecordData : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

@@ -1,0 +1,125 @@
+using UnityEngine;
+using System.Collections.Generic;
+using BestHTTP;
+using BaseData;
+using System;
+
+/// <summary>
+/// Avatars are cached per path in static maps that are shared by every instance for the whole
+/// session.
+/// </summary>
+public class UserAvatar : MonoBehaviour {
+  static Dictionary<string, Sprite> SpriteMap = new Dictionary<string, Sprite>();
+  static Dictionary<string, string> SpriteTypeMap = new Dictionary<string, string>();
+  static Dictionary<string, float> SpriteRatioMap = new Dictionary<string, float>();
+
+  public static void Set(SpriteRenderer spriteRenderer, string avatarPath) {
+    if (spriteRenderer == null) {
+      return;
+    }
+
+    Sprite sprite = GetSpirteFromLocal(avatarPath);
+    if (sprite != null) {
+      spriteRenderer.sprite = sprite;
+      // Only web sprites are rescaled. Local sprites keep their prefab scale.
+      if (SpriteTypeMap.ContainsKey(avatarPath) && SpriteTypeMap[avatarPath] == "web") {
+        float ratio = SpriteRatioMap[avatarPath];
+        spriteRenderer.transform.localScale = new Vector3(ratio, ratio, ratio);
+      }
+    } else {
+      GetSpirteFromWeb(avatarPath, (Sprite sprite2, float ratio) => {
+        // Unity objects compare equal to null after they are destroyed, so this skips renderers
+        // that were destroyed before the download finished.
+        if (spriteRenderer != null) {
+          spriteRenderer.sprite = sprite2;
+          spriteRenderer.transform.localScale = new Vector3(ratio, ratio, ratio);
+        }
+      });
+    }
+  }
+
+  public static void Set(UnityEngine.UI.Image image, string avatarPath) {
+    if (image == null) {
+      return;
+    }
+    
+    Sprite sprite = GetSpirteFromLocal(avatarPath);
+    if (sprite != null) {
+      image.sprite = sprite;
+    } else {
+      // Shows a placeholder sprite while the download is pending.
+      image.sprite = Resources.Load<Sprite>("UnknownAvatar");
+      GetSpirteFromWeb(avatarPath, (Sprite sprite2, float ratio) => {
+        if (image != null) {
+          image.sprite = sprite2;
+        }
+      });
+    }
+  }
+
+  static Sprite GetSpirteFromLocal(string path) {
+    if (SpriteMap.ContainsKey(path)) {
+      return SpriteMap[path];
+    }
+
+    if (AvatarType(path) == "local") {
+      return Resources.Load<Sprite>(path);
+    }
+    return null;
+  }
+
+  static void GetSpirteFromWeb(string path, Action<Sprite, float> handler) {
+    
+      HTTPRequest request = new HTTPRequest(
+        new Uri(path),
+        (req, response) => {
+          // A null response, such as after a connection failure, is ignored, and nothing is
+          // cached.
+          if (response != null) {
+            Texture2D webTexture = response.DataAsTexture2D;
+            Sprite newSprite = Sprite.Create(webTexture, new Rect(0, 0, webTexture.width, webTexture.height), new Vector2(0.5f, 0.5f));
+            // Scales the sprite so its width matches 100 pixels. For example, a 200-pixel-wide
+            // image gets a scale of 0.5.
+            float ratio = 100f / webTexture.width;
+            Cache(path, newSprite, ratio);
+            handler(newSprite, ratio);
+          }
+        }
+      );
+      request.Send();
+  }
+
+  /// <summary>
+  /// Classifies a path by its prefix. "N/A" is treated as the default "m001". Substring throws on
+  /// paths shorter than the prefix it checks, such as paths under 5 characters that reach the
+  /// "admin" check.
+  /// </summary>
+  static string AvatarType(string avatarPath) {
+    if (avatarPath.Equals("N/A")) {
+      avatarPath = "m001";
+    }
+
+    if (avatarPath.Substring(0,1) == "m" || avatarPath.Substring(0,1) == "f" || avatarPath.Substring(0,5) == "admin") {
+      return "local";
+    }
+    
+    if (avatarPath.Substring(0,4) == "http") {
+      return "web";
+    }
+    
+    if (avatarPath.Substring(0,1) == "/") {
+      return "fb";
+    }
+    
+    return "error";
+  }
+
+  static void Cache(string avatarPath, Sprite sprite, float ratio) {
+    // The first sprite cached for a path is kept, and later downloads do not replace it.
+    if (!SpriteMap.ContainsKey(avatarPath)) {
+      SpriteMap[avatarPath] = sprite;
+      SpriteTypeMap[avatarPath] = AvatarType(avatarPath);
+      SpriteRatioMap[avatarPath] = ratio;
+    }
+  }
+}
