@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using DG.Tweening;
-using SimpleSQL;
 
 public class EntranceScene : Scene<EntranceViewModel>
 {

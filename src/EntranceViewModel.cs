@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using DG.Tweening;
-using SimpleSQL;
 
 /// <summary>
 /// Holds no state; exists so the entrance scene has a typed view model.

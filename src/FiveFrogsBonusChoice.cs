@@ -3,7 +3,6 @@ using UnityEngine;
 using DG.Tweening;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using DG.Tweening.Plugins;
 using TMPro;
 /// <summary>
 /// Base for a bonus-round choice card; Start resets it to the active look, and subclasses extend

@@ -4,7 +4,6 @@ using TMPro;
 using DG.Tweening;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using DG.Tweening.Plugins;
 
 
 public class FiveFrogsMysteryChoice : FiveFrogsBonusChoice

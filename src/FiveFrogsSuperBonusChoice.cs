@@ -3,7 +3,6 @@ using UnityEngine;
 using DG.Tweening;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using DG.Tweening.Plugins;
 using TMPro;
 /// <summary>
 /// Card whose free-game count starts at originalCount and whose boosts can be hidden one at a time.

@@ -1,7 +1,5 @@
 using UnityEngine;
-using FENTATRA.JALNERA.YoungEinstein;
 using BestHTTP;
-using BestHTTP.Authentication;
 using DG.Tweening;
 using LitJson;
 
