@@ -4,7 +4,7 @@ using System.Linq;
 using LitJson;
 using System;
 
-public class SlotsHelper
+public static class SlotsHelper
 {
     /// <summary>
     /// Converts a cell row to the first row of a spanning symbol by subtracting the offset in its
@@ -195,7 +195,7 @@ public class SlotsHelper
     /// Keys are "reel_row" strings, e.g. "2_1"; order of the returned list is not defined by
     /// HashSet.
     /// </summary>
-    public static List<string> GetUniqePositions(JsonData linesData)
+    public static List<string> GetUniqePositions(this JsonData linesData)
     {
         HashSet<string> setList = new HashSet<string>();
 

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// A named particle effect of a CellEffect ("frame", "replace", ...).
+/// </summary>
+[Serializable]
+public class ParticleEffect {
+	public string name;
+	public ParticleSystem effect;
+}
