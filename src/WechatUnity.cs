@@ -1,0 +1,34 @@
+using UnityEngine;
+
+/// <summary>
+/// The WeChat SDK on each platform: the iOS plugin (WechatUnityIOS) on iOS; elsewhere WeChat is not
+/// installed.
+/// </summary>
+public static class WechatUnity
+{
+	static bool OnIOS {
+		get { return Application.platform == RuntimePlatform.IPhonePlayer; }
+	}
+
+	public static bool IsWechatInstalled()
+	{
+		return OnIOS && WechatUnityIOS.IsWechatInstalled();
+	}
+
+	public static void SendAuthRequest()
+	{
+		if (OnIOS) {
+			WechatUnityIOS.SendAuthRequest();
+		} else {
+			Debug.Log("WeChat is not installed");
+		}
+	}
+
+	/// <summary>
+	/// The plugin's answer to SendAuthRequest: the auth code of the WeChat user.
+	/// </summary>
+	public static void OnAuthCode(string code)
+	{
+		AccountData.LoginWithWechatCode(code);
+	}
+}

@@ -1,0 +1,86 @@
+// Stand-in for the BestHTTP asset (HTTP client): real requests on HttpClient, callbacks run on the engine's frame loop.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace BestHTTP
+{
+	public enum HTTPMethods { Get, Head, Post, Put, Delete, Patch }
+
+	public delegate void OnRequestFinishedDelegate(HTTPRequest originalRequest, HTTPResponse response);
+
+	public class HTTPRequest
+	{
+		static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+
+		readonly OnRequestFinishedDelegate callback;
+		List<KeyValuePair<string, string>> fields;
+
+		public Uri Uri { get; private set; }
+		public HTTPMethods MethodType { get; private set; }
+		// Set when the request failed before any answer came (the callback then gets a null response).
+		public Exception Exception { get; private set; }
+
+		public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback) : this(uri, HTTPMethods.Get, callback) { }
+
+		public HTTPRequest(Uri uri, HTTPMethods method, OnRequestFinishedDelegate callback)
+		{
+			Uri = uri;
+			MethodType = method;
+			this.callback = callback;
+		}
+
+		// Fields go as a url-encoded form body.
+		public void AddField(string fieldName, string value)
+		{
+			if (fields == null) fields = new List<KeyValuePair<string, string>>();
+			fields.Add(new KeyValuePair<string, string>(fieldName, value));
+		}
+
+		public HTTPRequest Send()
+		{
+			Engine.Track(Run());
+			return this;
+		}
+
+		async Task Run()
+		{
+			HTTPResponse response = null;
+			try {
+				var message = new HttpRequestMessage(new HttpMethod(MethodType.ToString().ToUpperInvariant()), Uri);
+				if (fields != null) message.Content = new FormUrlEncodedContent(fields);
+				using (var reply = await Client.SendAsync(message).ConfigureAwait(false)) {
+					response = new HTTPResponse((int)reply.StatusCode, await reply.Content.ReadAsByteArrayAsync().ConfigureAwait(false));
+				}
+			} catch (Exception e) {
+				Exception = e;
+			}
+			Engine.Post(() => { if (callback != null) callback(this, response); });
+		}
+	}
+
+	public class HTTPResponse
+	{
+		public int StatusCode { get; private set; }
+		public byte[] Data { get; private set; }
+		public bool IsSuccess { get { return StatusCode >= 200 && StatusCode < 300; } }
+		public string DataAsText { get { return Encoding.UTF8.GetString(Data); } }
+
+		public Texture2D DataAsTexture2D {
+			get {
+				var texture = new Texture2D(0, 0);
+				texture.LoadImage(Data);
+				return texture;
+			}
+		}
+
+		internal HTTPResponse(int statusCode, byte[] data)
+		{
+			StatusCode = statusCode;
+			Data = data;
+		}
+	}
+}
