@@ -1,0 +1,9 @@
+namespace FENTATRA.JALNERA.AppleSlotsMachine
+{
+	// WaitForCoin: idle, taking stakes; Running: a spin is out or rendering (stakes locked).
+	public enum GameStatus
+	{
+		WaitForCoin,
+		Running
+	}
+}
