@@ -92,6 +92,10 @@ public class DownloadManager : MonoBehaviour
 			www.Dispose();
 			_failed.Add(file);
 		} else {
+			// Opening the bundle makes its scene loadable; null when a bundle of that name is already open.
+			if (www.assetBundle == null) {
+				Debug.LogWarning("BundleManager: " + file + " holds no bundle");
+			}
 			_succeeded[file] = www;
 		}
 	}
