@@ -72,7 +72,7 @@ namespace UnityEngine
 		{
 			double d = rad * 180 / Math.PI % 360;
 			if (d < 0) d += 360;
-			if (d > 359.9995) d = 0;
+			if (d > 359.9995 || d == 0) d = 0;
 			return (float)Math.Round(d, 4);
 		}
 
