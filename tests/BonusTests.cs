@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using DG.Tweening;
+using LitJson;
+using SWS;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Jobs 11-14: the bonus wheels, the Five Frogs cards and the crop chooser, built as a scene holds them.
+public class BonusTests : IDisposable
+{
+	public BonusTests() { Engine.Reset(); AppInfo.Locale = "en"; }
+	public void Dispose() { Engine.Reset(); }
+
+	internal static GameObject Go(string name, Transform parent = null, params Type[] types)
+	{
+		var go = new GameObject(name, types);
+		if (parent != null) go.transform.SetParent(parent, false);
+		return go;
+	}
+
+	// A scene file sets private serialized fields; so does this.
+	internal static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+
+	static float Angle(float a) { return ((a % 360) + 360) % 360; }
+	static void AssertAngle(float expected, float actual) { Assert.InRange(Angle(actual - expected + 180) - 180, -0.05f, 0.05f); }
+
+	[Fact]
+	public void DoubleFateWheelLabelsOneCellPerChoiceAndStopsOnTheChosenOne()
+	{
+		var wheel = Go("Wheel").AddComponent<WheelForDoubleFate>();
+		wheel.board = Go("Board", wheel.transform).transform;
+		wheel.sample = Go("Cell", null, typeof(Text));
+		Go("Image", wheel.sample.transform, typeof(Image));
+		var sprites = new[] { Resources.Load<Sprite>("m001"), Resources.Load<Sprite>("avatarframe") };
+		Set(wheel, "images", sprites);
+		wheel.choices = new List<long> { 1, 2, 3, 5 };
+
+		wheel.Initialize();
+		var cells = wheel.board.GetComponentsInChildren<Text>();
+		Assert.Equal(new[] { "x1", "x2", "x3", "x5" }, Array.ConvertAll(cells, t => t.text));
+		Assert.Same(sprites[1], cells[1].transform.FindChild("Image").GetComponent<Image>().sprite);
+		Assert.False(wheel.sample.activeSelf);
+
+		wheel.Rotate(2);
+		Engine.Run(6.1f);
+		// Cell 0 sits at 90 degrees on a still board; cell 2 is half a turn on.
+		AssertAngle(wheel.indexNTargetDegree, wheel.board.eulerAngles.z + 90 + 180);
+		wheel.Rotate(1);
+		Engine.Run(6.1f);
+		AssertAngle(wheel.indexNTargetDegree, wheel.board.eulerAngles.z + 90 + 90);
+	}
+
+	static GameObject WinnerSample()
+	{
+		var sample = Go("Winner");
+		Go("Bet", sample.transform, typeof(Text));
+		Go("UserName", sample.transform, typeof(Text));
+		var avatar = Go("avatar", sample.transform, typeof(Image), typeof(Button));
+		Go("profilebg", avatar.transform, typeof(Image));
+		sample.AddComponent<WinnerButton>();
+		return sample;
+	}
+
+	[Fact]
+	public void UnderSeaWheelPlacesWinnersAndTurnsBackToItsAdjustedStart()
+	{
+		var wheel = Go("UnderSea").AddComponent<WheelForUnderSea>();
+		wheel.board = Go("Board", wheel.transform).transform;
+		Set(wheel, "MultipleSample", Go("Multiple", null, typeof(Text)));
+		Set(wheel, "WinnerSample", WinnerSample());
+		var data = JsonMapper.ToObject(@"{""round"": 1, ""winners"": [
+			{""user_id"": 7, ""user_name"": ""Ann"", ""avatar"": ""m001"", ""bet"": 1500, ""multiple"": 12},
+			{""user_id"": null, ""multiple"": 20},
+			{""user_id"": 9, ""user_name"": ""Bo"", ""avatar"": ""m001"", ""bet"": 250, ""multiple"": 29}]}");
+
+		wheel.Initialize(data);
+		Assert.Equal(new[] { 12, 20, 29 }, new[] { wheel.Choices[2], wheel.Choices[4], wheel.Choices[6] });
+		Assert.All(wheel.Choices, m => Assert.InRange(m, 10, 29));
+		Assert.Equal(wheel.Choices[4].ToString(), wheel.board.GetChild(4).GetComponent<Text>().text);
+
+		var winners = wheel.GetComponentsInChildren<WinnerButton>();
+		Assert.Equal(3, winners.Length);
+		Assert.Equal("Ann", winners[0].transform.Find("UserName").GetComponent<Text>().text);
+		Assert.Equal("1.5K", winners[0].transform.Find("Bet").GetComponent<Text>().text);
+		Assert.NotNull(winners[0].transform.Find("avatar").GetComponent<Image>().sprite);
+		Assert.NotNull(winners[0].transform.Find("avatar/profilebg").GetComponent<Image>().sprite);
+		Assert.False(winners[1].transform.Find("avatar").gameObject.activeSelf);
+		Assert.Equal("250", winners[2].transform.Find("Bet").GetComponent<Text>().text);
+
+		wheel.Rotate();
+		Engine.Run(8.1f);
+		AssertAngle(wheel.AdjustOffset, wheel.board.eulerAngles.z);
+	}
+
+	static GameObject Child(Transform parent, string name, params Type[] types) { return Go(name, parent, types); }
+
+	[Fact]
+	public void FiveFrogsCardsDimRevealTheMysteryAndCountFreeGames()
+	{
+		var white = new Color(1, 1, 1, 1);
+		var card = Go("Mystery", null, typeof(Button), typeof(Image));
+		var mystery = card.AddComponent<FiveFrogsMysteryChoice>();
+		mystery.ActiveTextColor = white;
+		foreach (var f in new[] { "freeGameTitle", "allWinWithTitle", "substitutingTitle", "boostsTitle" })
+			Set(mystery, f, Child(card.transform, f));
+		Set(mystery, "mysteryTitle", Child(card.transform, "mysteryTitle", typeof(Image)));
+		var freeTimes = Child(card.transform, "freeTimes", typeof(TextMeshProUGUI));
+		Set(mystery, "freeTimes", freeTimes);
+		Set(mystery, "mysteryDescription", Child(card.transform, "mysteryDescription", typeof(TextMeshProUGUI)));
+		var boosts = new[] { Child(card.transform, "x2", typeof(Image)), Child(card.transform, "x3", typeof(Image)) };
+		Set(mystery, "boostList", boosts);
+		Engine.Step(0.01f);
+		Assert.False(freeTimes.activeSelf);
+
+		mystery.SetChoiceActive(false);
+		Assert.False(card.GetComponent<Button>().interactable);
+		Assert.Equal(0.5f, card.GetComponent<Image>().color.a);
+		mystery.SetChoiceActive(true);
+		mystery.SetMysteryChoice(1, 0).Play();
+		Engine.Run(1.1f);
+		Assert.Equal(FiveFrogsGame.FREE_GAMES_GROUP[1].ToString(), freeTimes.GetComponent<TextMeshProUGUI>().text);
+		Assert.Equal(1f, freeTimes.GetComponent<TextMeshProUGUI>().color.a, 3);
+		Assert.True(boosts[0].activeSelf && !boosts[1].activeSelf);
+		Assert.False(card.transform.Find("mysteryTitle").gameObject.activeSelf);
+		Assert.True(card.transform.Find("freeGameTitle").gameObject.activeSelf);
+
+		var super = Go("Super", null, typeof(Button), typeof(Image)).AddComponent<FiveFrogsSuperBonusChoice>();
+		super.freeTimes = Child(super.transform, "freeTimes", typeof(TextMeshProUGUI));
+		super.boosts = new[] { Child(super.transform, "b0"), Child(super.transform, "b1") };
+		Set(super, "originalCount", 8);
+		Engine.Step(0.01f);
+		super.AddFreeGame();
+		super.RemoveMultiPliers(1);
+		Assert.Equal("9", super.freeTimes.GetComponent<TextMeshProUGUI>().text);
+		Assert.False(super.boosts[1].activeSelf);
+	}
+
+	[Fact]
+	public void PickingACropFliesItAlongThePathThenSetsTheBet()
+	{
+		var game = Go("CropGame");
+		var bet = game.AddComponent<BetVegatableControl>();
+		bet.txtKind = Child(game.transform, "Kind", typeof(Text)).GetComponent<Text>();
+		bet.txtNum = Child(game.transform, "Num", typeof(Text)).GetComponent<Text>();
+		var path = Child(game.transform, "Path").AddComponent<PathManager>();
+		path.waypoints = new Transform[3];
+		for (int i = 0; i < 3; i++) path.waypoints[i] = Child(path.transform, "P" + i).transform;
+		path.waypoints[2].localPosition = new Vector3(0, -5, 0);
+
+		var chooser = Child(game.transform, "Chooser");
+		chooser.SetActive(false);
+		var controller = chooser.AddComponent<CropChooseController>();
+		var crops = new List<GameObject>();
+		foreach (var name in new[] { "Carrot", "Corn" }) {
+			var crop = Child(chooser.transform, name);
+			crop.transform.localPosition = new Vector3(name == "Carrot" ? 8 : 4, 2, 0);
+			var choosen = crop.AddComponent<CropChoosen>();
+			choosen.btnChoose = Child(crop.transform, "Button", typeof(Button)).GetComponent<Button>();
+			choosen.arrow = Child(crop.transform, "Arrow");
+			var fly = Child(crop.transform, "Icon").AddComponent<splineMove>();
+			fly.pathContainer = path;
+			fly.timeValue = TimeValue.time;
+			crops.Add(crop);
+		}
+		controller._crops = crops.ToArray();
+		controller._PathtoBet = path;
+		controller.OnCropSelectOk = controller.SetVegetable;
+		chooser.SetActive(true);
+		Engine.Step(0.01f);
+
+		controller.RenderChooseGuide(true);
+		Assert.True(crops[1].transform.Find("Arrow").gameObject.activeSelf);
+		Engine.Click(crops[0].transform.Find("Button").gameObject);
+		Assert.False(crops[1].transform.Find("Button").GetComponent<Button>().interactable);
+		Assert.False(crops[0].transform.Find("Arrow").gameObject.activeSelf);
+
+		var icon = crops[0].transform.Find("Icon");
+		Engine.Run(1f);
+		Assert.InRange(icon.position.y, -4.9f, 1.1f);
+		Assert.Equal("", bet.txtKind.text);
+		Engine.Run(1.1f);
+		Assert.Equal("Carrot", bet.txtKind.text);
+		Assert.Equal("0", bet.txtNum.text);
+		Assert.False(crops[0].activeSelf || crops[1].activeSelf);
+		// At the end of its path (within the frame it lands on) as the bet is set.
+		Assert.InRange(icon.position.y, -5.001f, -4.8f);
+	}
+}
