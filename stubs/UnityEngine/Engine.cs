@@ -123,6 +123,12 @@ namespace UnityEngine
 			SceneManagement.SceneManager.LoadPending();
 		}
 
+		static void Gather(GameObject go, List<GameObject> tree)
+		{
+			tree.Add(go);
+			foreach (Transform child in go.transform.children.ToArray()) Gather(child.gameObject, tree);
+		}
+
 		internal static bool InFrame { get { return inFrame; } }
 
 		internal static void DestroyNow(Object obj)
@@ -130,12 +136,19 @@ namespace UnityEngine
 			if (obj.destroyed) return;
 			if (obj is GameObject go)
 			{
-				foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
-				foreach (Component c in go.components.ToArray()) if (!(c is Transform)) DestroyNow(c);
+				// The subtree is disabled first (OnDisable), then destroyed (OnDestroy), parents before children.
+				var tree = new List<GameObject>();
+				Gather(go, tree);
+				foreach (GameObject g in tree)
+					foreach (Component c in g.components.ToArray())
+						if (c is MonoBehaviour mb && mb.live && !mb.destroyed) { StopRoutines(mb); mb.live = false; mb.Send("OnDisable"); }
+				foreach (GameObject g in tree)
+				{
+					foreach (Component c in g.components.ToArray()) if (!(c is Transform)) DestroyNow(c);
+					g.transform.destroyed = g.destroyed = true;
+					objects.Remove(g);
+				}
 				go.transform.Attach(null);
-				go.transform.destroyed = true;
-				go.destroyed = true;
-				objects.Remove(go);
 			}
 			else if (obj is Transform) Debug.LogError("Destroying the transform component is not permitted.");
 			else if (obj is Component c)

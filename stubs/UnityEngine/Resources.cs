@@ -48,13 +48,11 @@ namespace UnityEngine
 		readonly byte[] data;
 		internal TextAsset(byte[] data) { this.data = data; }
 		public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
-		public string text
+		public string text { get { return Decode(data); } }
+		internal static string Decode(byte[] data)
 		{
-			get
-			{
-				int bom = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;
-				return Encoding.UTF8.GetString(data, bom, data.Length - bom);
-			}
+			int bom = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;
+			return Encoding.UTF8.GetString(data, bom, data.Length - bom);
 		}
 		public byte[] bytes { get { return data; } }
 		public override string ToString() { return text; }

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -61,7 +60,7 @@ namespace UnityEngine
 		public float progress { get { return done ? 1f : 0f; } }
 		public string error { get { return err; } }
 		public byte[] bytes { get { return data; } }
-		public string text { get { return Encoding.UTF8.GetString(data); } }
+		public string text { get { return TextAsset.Decode(data); } }
 		public AssetBundle assetBundle
 		{
 			get
