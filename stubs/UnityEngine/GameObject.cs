@@ -12,16 +12,14 @@ namespace UnityEngine
 		internal bool activeSelfValue = true, keepOnLoad;
 		readonly Transform _transform;
 
-		internal GameObject(string name, bool wake)
+		public GameObject(string name)
 		{
 			this.name = name;
 			_transform = new Transform();
 			Attach(_transform);
 			Engine.objects.Add(this);
 		}
-		public GameObject() : this("New Game Object") { }
-		public GameObject(string name) : this(name, false) { }
-		public GameObject(string name, params Type[] components) : this(name, false)
+		public GameObject(string name, params Type[] components) : this(name)
 		{
 			foreach (Type t in components) AddComponent(t);
 		}
@@ -145,7 +143,7 @@ namespace UnityEngine
 		internal GameObject go;
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go.transform; } }
-		public override string name { get { return go.name; } set { go.name = value; } }
+		public override string name { get { return go != null ? go.name : base.name; } set { go.name = value; } }
 		public string tag { get { return go.tag; } set { go.tag = value; } }
 		public bool CompareTag(string tag) { return go.tag == tag; }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }

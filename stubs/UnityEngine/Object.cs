@@ -89,7 +89,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject src, Dictionary<object, object> map)
 		{
-			var go = new GameObject(src.name, false);
+			var go = new GameObject(src.name);
 			map[src] = go;
 			go.tag = src.tag;
 			go.activeSelfValue = src.activeSelf;
@@ -150,7 +150,8 @@ namespace UnityEngine
 				result = et.IsAbstract || et.IsGenericTypeDefinition ? null : Activator.CreateInstance(et, true);
 				return true;
 			}
-			if (v == null) return !typeof(Delegate).IsAssignableFrom(ft);
+			if (typeof(Delegate).IsAssignableFrom(ft)) return false;
+			if (v == null) return true;
 			if (v is Object o) { result = map.TryGetValue(o, out object m) ? m : o; return true; }
 			Type vt = v.GetType();
 			if (vt.IsPrimitive || vt.IsEnum || v is string || v is decimal) return true;
@@ -172,7 +173,7 @@ namespace UnityEngine
 				result = list;
 				return true;
 			}
-			if (IsSerializableClass(vt))
+			if (IsSerializableClass(vt) && !typeof(Delegate).IsAssignableFrom(vt))
 			{
 				object copy = vt.IsValueType ? v : (vt.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
 					? Activator.CreateInstance(vt, true) : RuntimeHelpers.GetUninitializedObject(vt));
@@ -180,7 +181,7 @@ namespace UnityEngine
 				result = copy;
 				return true;
 			}
-			return vt.IsValueType && !typeof(Delegate).IsAssignableFrom(vt);
+			return vt.IsValueType;
 		}
 	}
 }
