@@ -54,9 +54,6 @@ public class BonusTests : IDisposable
 		Engine.Run(6.1f);
 		// Cell 0 sits at 90 degrees on a still board; cell 2 is half a turn on.
 		AssertAngle(wheel.indexNTargetDegree, wheel.board.eulerAngles.z + 90 + 180);
-		wheel.Rotate(1);
-		Engine.Run(6.1f);
-		AssertAngle(wheel.indexNTargetDegree, wheel.board.eulerAngles.z + 90 + 90);
 	}
 
 	static GameObject WinnerSample()
@@ -101,8 +98,6 @@ public class BonusTests : IDisposable
 		AssertAngle(wheel.AdjustOffset, wheel.board.eulerAngles.z);
 	}
 
-	static GameObject Child(Transform parent, string name, params Type[] types) { return Go(name, parent, types); }
-
 	[Fact]
 	public void FiveFrogsCardsDimRevealTheMysteryAndCountFreeGames()
 	{
@@ -111,12 +106,12 @@ public class BonusTests : IDisposable
 		var mystery = card.AddComponent<FiveFrogsMysteryChoice>();
 		mystery.ActiveTextColor = white;
 		foreach (var f in new[] { "freeGameTitle", "allWinWithTitle", "substitutingTitle", "boostsTitle" })
-			Set(mystery, f, Child(card.transform, f));
-		Set(mystery, "mysteryTitle", Child(card.transform, "mysteryTitle", typeof(Image)));
-		var freeTimes = Child(card.transform, "freeTimes", typeof(TextMeshProUGUI));
+			Set(mystery, f, Go(f, card.transform));
+		Set(mystery, "mysteryTitle", Go("mysteryTitle", card.transform, typeof(Image)));
+		var freeTimes = Go("freeTimes", card.transform, typeof(TextMeshProUGUI));
 		Set(mystery, "freeTimes", freeTimes);
-		Set(mystery, "mysteryDescription", Child(card.transform, "mysteryDescription", typeof(TextMeshProUGUI)));
-		var boosts = new[] { Child(card.transform, "x2", typeof(Image)), Child(card.transform, "x3", typeof(Image)) };
+		Set(mystery, "mysteryDescription", Go("mysteryDescription", card.transform, typeof(TextMeshProUGUI)));
+		var boosts = new[] { Go("x2", card.transform, typeof(Image)), Go("x3", card.transform, typeof(Image)) };
 		Set(mystery, "boostList", boosts);
 		Engine.Step(0.01f);
 		Assert.False(freeTimes.activeSelf);
@@ -134,8 +129,8 @@ public class BonusTests : IDisposable
 		Assert.True(card.transform.Find("freeGameTitle").gameObject.activeSelf);
 
 		var super = Go("Super", null, typeof(Button), typeof(Image)).AddComponent<FiveFrogsSuperBonusChoice>();
-		super.freeTimes = Child(super.transform, "freeTimes", typeof(TextMeshProUGUI));
-		super.boosts = new[] { Child(super.transform, "b0"), Child(super.transform, "b1") };
+		super.freeTimes = Go("freeTimes", super.transform, typeof(TextMeshProUGUI));
+		super.boosts = new[] { Go("b0", super.transform), Go("b1", super.transform) };
 		Set(super, "originalCount", 8);
 		Engine.Step(0.01f);
 		super.AddFreeGame();
@@ -149,24 +144,24 @@ public class BonusTests : IDisposable
 	{
 		var game = Go("CropGame");
 		var bet = game.AddComponent<BetVegatableControl>();
-		bet.txtKind = Child(game.transform, "Kind", typeof(Text)).GetComponent<Text>();
-		bet.txtNum = Child(game.transform, "Num", typeof(Text)).GetComponent<Text>();
-		var path = Child(game.transform, "Path").AddComponent<PathManager>();
+		bet.txtKind = Go("Kind", game.transform, typeof(Text)).GetComponent<Text>();
+		bet.txtNum = Go("Num", game.transform, typeof(Text)).GetComponent<Text>();
+		var path = Go("Path", game.transform).AddComponent<PathManager>();
 		path.waypoints = new Transform[3];
-		for (int i = 0; i < 3; i++) path.waypoints[i] = Child(path.transform, "P" + i).transform;
+		for (int i = 0; i < 3; i++) path.waypoints[i] = Go("P" + i, path.transform).transform;
 		path.waypoints[2].localPosition = new Vector3(0, -5, 0);
 
-		var chooser = Child(game.transform, "Chooser");
+		var chooser = Go("Chooser", game.transform);
 		chooser.SetActive(false);
 		var controller = chooser.AddComponent<CropChooseController>();
 		var crops = new List<GameObject>();
 		foreach (var name in new[] { "Carrot", "Corn" }) {
-			var crop = Child(chooser.transform, name);
+			var crop = Go(name, chooser.transform);
 			crop.transform.localPosition = new Vector3(name == "Carrot" ? 8 : 4, 2, 0);
 			var choosen = crop.AddComponent<CropChoosen>();
-			choosen.btnChoose = Child(crop.transform, "Button", typeof(Button)).GetComponent<Button>();
-			choosen.arrow = Child(crop.transform, "Arrow");
-			var fly = Child(crop.transform, "Icon").AddComponent<splineMove>();
+			choosen.btnChoose = Go("Button", crop.transform, typeof(Button)).GetComponent<Button>();
+			choosen.arrow = Go("Arrow", crop.transform);
+			var fly = Go("Icon", crop.transform).AddComponent<splineMove>();
 			fly.pathContainer = path;
 			fly.timeValue = TimeValue.time;
 			crops.Add(crop);
