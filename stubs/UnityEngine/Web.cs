@@ -101,14 +101,25 @@ namespace UnityEngine
 			return bundle;
 		}
 
-		public void Unload(bool unloadAllLoadedObjects) { loaded.Remove(this); }
+		readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+
+		// Unloading destroys the bundle (it then equals null) and, with true, the prefabs taken from it.
+		public void Unload(bool unloadAllLoadedObjects)
+		{
+			loaded.Remove(this);
+			if (unloadAllLoadedObjects) foreach (GameObject p in prefabs.Values) Engine.DestroyNow(p);
+			destroyed = true;
+		}
 
 		public T LoadAsset<T>(string name) where T : Object
 		{
-			if (!typeof(T).IsAssignableFrom(typeof(GameObject))) return null;
-			var go = new GameObject(name);
-			go.SetActive(false);
-			go.keepOnLoad = true;
+			if (destroyed || !typeof(T).IsAssignableFrom(typeof(GameObject))) return null;
+			if (!prefabs.TryGetValue(name, out GameObject go) || go == null)
+			{
+				prefabs[name] = go = new GameObject(name);
+				go.SetActive(false);
+				go.keepOnLoad = true;
+			}
 			return go as T;
 		}
 	}
