@@ -93,6 +93,9 @@ public static class AppInfo
 	/// The editor loads prefabs from the project, without asset bundles.
 	/// </summary>
 	public static bool InEditorWithoutAB {
-		get { return Application.platform == RuntimePlatform.OSXEditor; }
+		get {
+			var platform = Application.platform;
+			return platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.LinuxEditor;
+		}
 	}
 }

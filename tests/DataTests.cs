@@ -49,8 +49,9 @@ public class DataTests : IDisposable
 		Engine.Run(0.2f);
 		Assert.Equal(coins, LocalData.coin);
 
+		// The dialog's retry runs RecoverFailedIAP, which sends the saved receipt again.
 		GameServer.MarkPaid("receipt-1");
-		PurchaseManager.RecoverFailedIAP();
+		Engine.Click(GameObject.Find("DialogBox/" + I2.Loc.ScriptLocalization.Get("retry")));
 		Until(() => LocalData.coin > coins);
 		Assert.Equal(string.Empty, PlayerPrefs.GetString("processing_purchase"));
 	}
