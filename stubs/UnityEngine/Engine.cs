@@ -75,7 +75,7 @@ namespace UnityEngine
 		}
 		public static void ClickGUI(string label) { guiClickNext = label; }
 
-		// As Unity's event system: the nearest object up the hierarchy that handles the event gets it.
+		// As Unity's event system: the nearest object up the hierarchy that handles the event gets it; a throw is logged.
 		static void Deliver<T>(GameObject go, Action<T> send)
 		{
 			if (go == null || !go.activeInHierarchy) { Debug.LogWarning("No active object to receive " + typeof(T).Name); return; }
@@ -85,7 +85,10 @@ namespace UnityEngine
 				foreach (Component c in t.gameObject.components)
 					if (c is T h && (!(c is MonoBehaviour mb) || mb.live)) handlers.Add(h);
 				if (handlers.Count == 0) continue;
-				foreach (T h in handlers) send(h);
+				foreach (T h in handlers)
+				{
+					try { send(h); } catch (Exception e) { Debug.LogError(e); }
+				}
 				return;
 			}
 		}
