@@ -535,6 +535,7 @@ namespace FENTATRA.JALNERA.AppleSlotsMachine
 
 		void OnError(string error, JsonData errorData)
 		{
+			spinning = false;
 			//Kill all tweenes
 			DOTween.Kill ("appleslots_render_win", false);
 			DOTween.Kill ("appleslots_render_luck", false);

@@ -129,6 +129,7 @@ namespace FENTATRA.JALNERA.AppleSlotsMachine
         {
             Show(false);
             IsShinning = false;
+            Show(false);
         }
 
         void Update()

@@ -1,0 +1,288 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DG.Tweening;
+using FENTATRA.JALNERA.AppleSlotsMachine;
+using LitJson;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class AppleSlotsTests : IDisposable
+{
+	const string Panel = AppleSlotsScene.Panel;
+	const string Spin = Panel + "Spin/BtnSpin";
+	AppleSlotsScene scene;
+
+	public AppleSlotsTests()
+	{
+		Engine.Reset();
+		SingletonRecordData<AccountRecord>.Clear();
+		SingletonRecordData<GameSessionRecord>.Clear();
+		GameSessionData.rendererMap.Clear();
+		LocalAppleSlotsData.NewBet = false;
+		LocalAppleSlotsData.CurrentPos = 0;
+		LocalAppleSlotsData.LightCount = 0;
+	}
+
+	public void Dispose()
+	{
+		GameServer.Stop();
+	}
+
+	void Build()
+	{
+		scene = new AppleSlotsScene();
+		scene.Build();
+		Assert.Equal(10000, LocalData.coin);
+	}
+
+	static void Click(string path)
+	{
+		Engine.Click(GameObject.Find(path));
+		Engine.Step(1f / 60);
+	}
+
+	static void Hold(string path, float seconds)
+	{
+		var go = GameObject.Find(path);
+		Engine.PointerDown(go);
+		Engine.Run(seconds);
+		Engine.PointerUp(go);
+		Engine.Step(1f / 60);
+	}
+
+	static string Bet(int i) => GameObject.Find(Panel + "Bet (" + i + ")/Count").GetComponent<Text>().text;
+	static string Window(string name, string part) => GameObject.Find(name + "/" + part).GetComponent<Text>().text;
+	List<int> Lit() => Enumerable.Range(0, 24).Where(i => scene.cells[i].transform.Find("Light").gameObject.activeSelf).ToList();
+	List<int> BetsShining() => Enumerable.Range(0, 8).Where(i => scene.betCells[i].transform.Find("Light").gameObject.activeSelf).ToList();
+
+	// Records each event that the server's spin reply hands to the renderer of its type.
+	List<JsonData> Record(string type)
+	{
+		var seen = new List<JsonData>();
+		var render = GameSessionData.rendererMap["spin_ok/" + type];
+		GameSessionData.rendererMap["spin_ok/" + type] = data => { seen.Add(data); return render(data); };
+		return seen;
+	}
+
+	[Fact]
+	public void Job7_Stakes()
+	{
+		Build();
+		Assert.Equal("x100", GameObject.Find(Panel + "Bet (0)/Pay").GetComponent<Text>().text);
+		Assert.Equal("x5", GameObject.Find(Panel + "Bet (7)/Pay").GetComponent<Text>().text);
+		Click(Panel + "Bet (2)/Button");
+		Assert.Equal("01", Bet(2));
+		Hold(Panel + "Bet (2)/Button", 11f);
+		Assert.Equal("99", Bet(2));
+		Click(Panel + "Bet (2)/Button");
+		Assert.Equal("00", Bet(2));
+		Click(Panel + "BetAll");
+		Assert.True(Enumerable.Range(0, 8).All(i => Bet(i) == "01"));
+
+		Click(Panel + "BetBox/IncreaseBet");
+		Assert.Equal(2, LocalAppleSlotsData.BetRatio);
+		Assert.Equal(16, LocalAppleSlotsData.Bet);
+		Click(Panel + "BetBox/DecreaseBet");
+		Click(Panel + "BetBox/DecreaseBet");
+		Assert.Equal(1, LocalAppleSlotsData.BetRatio);
+	}
+
+	[Fact]
+	public void Job8_SpinStopsWhereTheServerSaysAndPaysWhatItSays()
+	{
+		Build();
+		var spins = Record("spin");
+		var wins = Record("win");
+		Click(Panel + "BetAll");
+		Click(Spin);
+		Assert.Equal(10000 - 8, LocalData.coin);
+		Engine.Run(20f);
+
+		int position = (int)spins.Single()["position"];
+		Assert.True(scene.cells[position].IsShinning);
+		var won = wins.Single()["symbols"];
+		Assert.Equal(Enumerable.Range(0, won.Count).Select(i => (int)won[i]), BetsShining());
+		long lastWin = (long)(int)wins.Single()["last_win"];
+		Assert.Equal(lastWin, LocalData.lastWin);
+		Assert.Equal(10000 - 8 + lastWin, LocalData.coin);
+		Assert.Equal(SingletonRecordData<AccountRecord>.GetLong("coin"), LocalData.coin);
+
+		// The first stake after a spin clears the old ones and the win lights.
+		Click(Panel + "Bet (0)/Button");
+		Assert.Equal("01", Bet(0));
+		Assert.Equal("00", Bet(1));
+		Assert.Empty(BetsShining());
+		Assert.Empty(Lit());
+	}
+
+	[Fact]
+	public void Job8_NoStakeAndTooFewCoinsGiveTheirMessages()
+	{
+		Build();
+		Click(Spin);
+		Assert.Equal("No Bet", Window("MyMessageBox", "Title"));
+		Assert.Equal("Place a bet first.", Window("MyMessageBox", "Message"));
+		Click("MyMessageBox/OK");
+		Assert.Null(GameObject.Find("MyMessageBox"));
+
+		for (int i = 0; i < 4; i++) Click(Panel + "BetBox/IncreaseBet");
+		Hold(Panel + "BetAll", 11f);
+		Assert.Equal(20 * 99 * 8, LocalAppleSlotsData.Bet);
+		Click(Spin);
+		Assert.Equal("Out of Coins", Window("MyMessageBox", "Title"));
+		Assert.Equal(10000, LocalData.coin);
+		Assert.Empty(Lit());
+	}
+
+	[Fact]
+	public void Job8_ServerErrorResetsTheLampsAndShowsTheError()
+	{
+		Build();
+		Click(Panel + "BetAll");
+		GameServer.Stop();
+		Click(Spin);
+		Engine.Run(1f);
+		Assert.Equal("Connection error", Window("DialogBox", "Title"));
+		Assert.Equal(10000, LocalData.coin);
+		Assert.Empty(Lit());
+		Assert.DoesNotContain(scene.cells, c => c.IsShinning);
+	}
+
+	[Fact]
+	public void Job9_LongHoldSpinsOnAutoUntilStopped()
+	{
+		Build();
+		var spins = Record("spin");
+		Click(Panel + "BetAll");
+		Hold(Spin, 1.2f);
+		Assert.True(LocalData.isAutoSpin);
+		Assert.Null(GameObject.Find(Spin));
+		Assert.Equal("AUTO", GameObject.Find(Panel + "Spin/BtnStopAuto/Text").GetComponent<Text>().text);
+
+		Engine.Run(30f);
+		Assert.True(spins.Count >= 2);
+		Click(Panel + "Spin/BtnStopAuto");
+		Assert.False(LocalData.isAutoSpin);
+		Assert.NotNull(GameObject.Find(Spin));
+		Assert.Null(GameObject.Find(Panel + "Spin/BtnStopAuto"));
+		Engine.Run(20f);
+		int count = spins.Count;
+		Engine.Run(10f);
+		Assert.Equal(count, spins.Count);
+	}
+
+	[Fact]
+	public void Job10_LobbyEndsTheSpinAndLoadsTheLobby()
+	{
+		Build();
+		Click(Panel + "BetAll");
+		Click(Spin);
+		Engine.Run(1f);
+		Click("AppleSlots/BtnLobby");
+		Engine.Run(0.5f);
+		Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
+		Assert.Null(GameObject.Find("AppleSlots"));
+		Assert.Equal(0, DOTween.KillAll());
+	}
+
+	[Fact]
+	public void Job10_TestButtonLoadsTheTestPad()
+	{
+		Build();
+		Click("AppleSlots/TestButton");
+		Engine.Run(0.5f);
+		Assert.Equal("TestPad", SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void Job25_MainScreenButtonsLockWhileTheSpinPlays()
+	{
+		Build();
+		var spinButton = GameObject.Find(Spin).GetComponent<Button>();
+		var test = GameObject.Find("AppleSlots/TestButton").GetComponent<Button>();
+		Click(Panel + "BetAll");
+		Click(Spin);
+		Engine.Run(0.5f);
+		Assert.False(spinButton.interactable);
+		Assert.False(test.interactable);
+		Engine.Run(20f);
+		Assert.True(spinButton.interactable);
+		Assert.True(test.interactable);
+	}
+
+	[Fact]
+	public void Job28_LevelUpShowsItsLevelAndTheAdGoesOn()
+	{
+		Build();
+		var events = JsonMapper.ToObject("[{\"type\":\"ad\"},{\"type\":\"level_up\",\"level\":3}]");
+		var flow = Workflow.Create(events, GameSessionData.rendererMap, "spin_ok", "main_screen");
+		bool done = false;
+		flow.OnComplete.AddListener(() => done = true);
+		flow.Play(true);
+		Engine.Run(0.2f);
+		Assert.True(done);
+		Assert.Equal("Level Up", Window("MyMessageBox", "Title"));
+		Assert.Equal("Level 3", Window("MyMessageBox", "Message"));
+	}
+
+	[Fact]
+	public void FastClick_ShortPressIsNormalAndAHeldPressRepeats()
+	{
+		var go = new GameObject("Button");
+		var fast = go.AddComponent<FastClick>();
+		int normal = 0, repeated = 0;
+		fast.OnNomalClick.AddListener(() => normal++);
+		fast.OnFastClick.AddListener(() => repeated++);
+		Engine.Click(go);
+		Assert.Equal((1, 0), (normal, repeated));
+
+		Engine.PointerDown(go);
+		Engine.Run(0.4f);
+		Assert.Equal(0, repeated);
+		Engine.Run(0.55f);
+		Engine.PointerUp(go);
+		Engine.Run(1f);
+		Assert.Equal(1, normal);
+		Assert.InRange(repeated, 4, 6);
+	}
+
+	[Fact]
+	public void TapAndHold_RaisesOnceOnlyForALongPress()
+	{
+		var go = new GameObject("Start");
+		var detector = go.AddComponent<TapAndHoldDetector>();
+		int holds = 0;
+		detector.OnLongHold.AddListener(() => holds++);
+		Engine.PointerDown(go);
+		Engine.Run(0.5f);
+		Engine.PointerUp(go);
+		Assert.Equal(0, holds);
+		Engine.PointerDown(go);
+		Engine.Run(3f);
+		Engine.PointerUp(go);
+		Assert.Equal(1, holds);
+	}
+
+	[Fact]
+	public void Workflow_SkipsEventsWithoutARendererAndUnlocksBeforeComplete()
+	{
+		var order = new List<string>();
+		Func<string, Func<JsonData, Sequence>> renderer = name => data =>
+			DOTween.Sequence().AppendCallback(() => order.Add(name)).AppendInterval(0.1f);
+		var map = new Dictionary<string, Func<JsonData, Sequence>> { ["p/a"] = renderer("a"), ["p/b"] = renderer("b") };
+		UnityEngine.Events.UnityAction locked = () => order.Add("lock");
+		UnityEngine.Events.UnityAction unlocked = () => order.Add("unlock");
+		Workflow.OnLock("test").AddListener(locked);
+		Workflow.OnUnlock("test").AddListener(unlocked);
+		var flow = Workflow.Create(JsonMapper.ToObject("[{\"type\":\"b\"},{\"type\":\"x\"},{\"type\":\"a\"}]"), map, "p", "test");
+		flow.OnComplete.AddListener(() => order.Add("complete"));
+		flow.Play(true);
+		Engine.Run(1f);
+		Workflow.OnLock("test").RemoveListener(locked);
+		Workflow.OnUnlock("test").RemoveListener(unlocked);
+		Assert.Equal(new[] { "lock", "b", "a", "unlock", "complete" }, order);
+	}
+}
