@@ -24,6 +24,7 @@ public class AppleSlotsTests : IDisposable
 		LocalAppleSlotsData.NewBet = false;
 		LocalAppleSlotsData.CurrentPos = 0;
 		LocalAppleSlotsData.LightCount = 0;
+		while (LocalData.betLevel > 0) LocalData.DecreaseBet();
 	}
 
 	public void Dispose()
