@@ -88,7 +88,8 @@ public class SlotsScene : IScene {
 		}
 		s.extraReels = new Reel[extraReels];
 		for (var i = 0; i < extraReels; i++) {
-			s.extraReels[i] = MakeReel(board, "ExtraReel" + i, -1 - i, pool, new Vector3(-3.9f - 1.3f * i, 0, 0), false);
+			// Placed by AddReelSlotsLayout when the machine starts.
+			s.extraReels[i] = MakeReel(board, "ExtraReel" + i, -1 - i, pool, Vector3.zero, false);
 		}
 		if (colossal) {
 			root.AddComponent<ColossalSlotsLayout>();
