@@ -102,6 +102,10 @@ public class AppleSlotsScene : IScene
 
 	public void Show()
 	{
+		if (slots == null) {
+			Console.WriteLine("scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			return;
+		}
 		var btnSpin = GameObject.Find(Panel + "Spin/BtnSpin");
 		var btnStop = GameObject.Find(Panel + "Spin/BtnStopAuto");
 		Console.WriteLine("spin: {0}  auto: {1}", Label(btnSpin), Label(btnStop));
