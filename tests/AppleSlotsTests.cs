@@ -97,6 +97,7 @@ public class AppleSlotsTests : IDisposable
 		Build();
 		var spins = Record("spin");
 		var wins = Record("win");
+		var lucks = Record("luck");
 		Click(Panel + "BetAll");
 		Click(Spin);
 		Assert.Equal(10000 - 8, LocalData.coin);
@@ -104,6 +105,8 @@ public class AppleSlotsTests : IDisposable
 
 		int position = (int)spins.Single()["position"];
 		Assert.True(scene.cells[position].IsShinning);
+		foreach (var luck in lucks)
+			for (int i = 0; i < luck["result"].Count; i++) Assert.True(scene.cells[(int)luck["result"][i]].IsShinning);
 		var won = wins.Single()["symbols"];
 		Assert.Equal(Enumerable.Range(0, won.Count).Select(i => (int)won[i]), BetsShining());
 		long lastWin = (long)(int)wins.Single()["last_win"];
