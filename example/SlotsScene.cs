@@ -163,18 +163,11 @@ public class SlotsScene : IScene {
 	static void Serialized(object o) {
 		for (var t = o.GetType(); t != null; t = t.BaseType) {
 			foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-				if (IsEvent(f.FieldType) && f.GetValue(o) == null) {
+				if (typeof(UnityEventBase).IsAssignableFrom(f.FieldType) && f.GetValue(o) == null) {
 					f.SetValue(o, Activator.CreateInstance(f.FieldType));
 				}
 			}
 		}
-	}
-
-	static bool IsEvent(Type t) {
-		for (; t != null; t = t.BaseType) {
-			if (t.Namespace == "UnityEngine.Events" && t.Name.StartsWith("UnityEvent")) return true;
-		}
-		return false;
 	}
 
 	public bool Command(string[] words) {
@@ -189,6 +182,9 @@ public class SlotsScene : IScene {
 	/// What the reel controller does with a spin reply: its "game_session" records (e.g. the
 	/// whole last_win) reach the session record as AppData would put them, then it clears the last
 	/// win rendering, spins, hands the data to RenderSpin and plays the sequence it returns.
+	/// Spin data: "result" (per reel, bottom row first; "T_1" is row 2 of T), "lines" (lists of
+	/// [reel, row]); optional "rounds" ({"win_symbols", "add_reel", "last_win"}), "collect" and
+	/// "replace_with_wild" ([reel, row] lists), "offset" (a bool per reel), "records".
 	/// </summary>
 	public static Sequence Spin(Slots slots, string json) {
 		var data = JsonMapper.ToObject(json);
