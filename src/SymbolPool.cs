@@ -87,7 +87,7 @@ public class SymbolPool : MonoBehaviour {
 		SymbolPrefab s = Find(symbolName);
 		string name = s.prefab.GetComponent<Symbol>().name;
 		Stack<Symbol> stack;
-		Symbol symbol = null;
+		Symbol symbol;
 		if (free.TryGetValue(name, out stack) && stack.Count > 0) {
 			symbol = stack.Pop();
 			pooled.Remove(symbol);
