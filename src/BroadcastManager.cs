@@ -18,9 +18,7 @@ namespace BaseData
 
 		public static void EndMute()
 		{
-			if (_muteCount > 0) {
-				_muteCount--;
-			}
+			_muteCount--;
 		}
 	}
 }

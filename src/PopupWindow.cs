@@ -11,7 +11,6 @@ public class PopupWindow : MonoBehaviour
 {
 	Canvas _canvas;
 	Action _onClose;
-	bool _closing;
 
 	public static PopupWindow Open(string name, string title, string message, Action onClose = null)
 	{
@@ -38,10 +37,6 @@ public class PopupWindow : MonoBehaviour
 		go.transform.SetParent(transform, false);
 		AddText(go, "Text", label);
 		go.AddComponent<Button>().onClick.AddListener(() => {
-			// A second tap before the window is gone runs nothing.
-			if (_closing) {
-				return;
-			}
 			Close();
 			if (action != null) {
 				action();
@@ -52,7 +47,6 @@ public class PopupWindow : MonoBehaviour
 
 	public void Close()
 	{
-		_closing = true;
 		Destroy(gameObject);
 	}
 

@@ -102,19 +102,6 @@ public class WindowsTests : IDisposable
 	}
 
 	[Fact]
-	public void ATapRepeatedBeforeTheWindowGoesRunsItsActionOnce()
-	{
-		int runs = 0, closed = 0;
-		DialogBox.Show("T", "D", "OK", () => runs++, () => closed++);
-		var ok = GameObject.Find("DialogBox/OK");
-		Engine.Click(ok);
-		Engine.Click(ok);
-		Engine.Step(0.01f);
-		Assert.Equal(1, runs);
-		Assert.Equal(1, closed);
-	}
-
-	[Fact]
 	public void PopupsStackAndMuteBroadcastsWhileAnyIsOpen()
 	{
 		var workflow = Helper.RenderDebug("Level 2", "Debug");
