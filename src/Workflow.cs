@@ -6,16 +6,19 @@ using UnityEngine.Events;
 
 /// <summary>
 /// Plays a server's event list as one chain: each event is drawn by the sequence that its renderer
-/// ("prefix/type") makes; events without a renderer are skipped. While it plays with the lock, the
-/// named UI lock is held: OnLock(name) fires at the start, OnUnlock(name) at the end, then OnComplete.
+/// ("prefix/type") makes when the event before it has finished, since renderers build from the
+/// screen's state (such as where the ring's light stands); events without a renderer are skipped.
+/// While it plays with the lock, the named UI lock is held: OnLock(name) fires at the start,
+/// OnUnlock(name) at the end, then OnComplete.
 /// </summary>
 public class Workflow
 {
 	static Dictionary<string, UnityEvent> lockEvents = new Dictionary<string, UnityEvent>();
 	static Dictionary<string, UnityEvent> unlockEvents = new Dictionary<string, UnityEvent>();
 
-	List<Sequence> workItems = new List<Sequence>();
-	Sequence first;
+	JsonData events;
+	Dictionary<string, Func<JsonData, Sequence>> rendererMap;
+	string eventPrefix;
 	string lockName;
 	bool locked;
 
@@ -42,17 +45,11 @@ public class Workflow
 	public static Workflow Create(JsonData events, Dictionary<string, Func<JsonData, Sequence>> rendererMap, string eventPrefix, string lockName)
 	{
 		var flow = new Workflow();
+		flow.events = events;
+		flow.rendererMap = rendererMap;
+		flow.eventPrefix = eventPrefix;
 		flow.lockName = lockName;
 		flow.OnComplete = new UnityEvent();
-		for (int i = 0; i < events.Count; i++) {
-			string key = eventPrefix + "/" + events[i]["type"].ToString();
-			if (rendererMap.ContainsKey(key)) {
-				flow.workItems.Add(rendererMap[key](events[i]));
-			}
-		}
-		flow.workItems.Add(DOTween.Sequence().AppendCallback(flow.Finish));
-		// Every item is paused now and starts the next when it completes.
-		flow.first = Helper.CreateWorkflow(flow.workItems);
 		return flow;
 	}
 
@@ -62,7 +59,20 @@ public class Workflow
 			locked = true;
 			OnLock(lockName).Invoke();
 		}
-		first.Play();
+		PlayFrom(0);
+	}
+
+	void PlayFrom(int index)
+	{
+		for (int i = index; i < events.Count; i++) {
+			string key = eventPrefix + "/" + events[i]["type"].ToString();
+			if (rendererMap.ContainsKey(key)) {
+				int next = i + 1;
+				rendererMap[key](events[i]).OnComplete(() => PlayFrom(next));
+				return;
+			}
+		}
+		Finish();
 	}
 
 	void Finish()

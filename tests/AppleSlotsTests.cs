@@ -123,6 +123,17 @@ public class AppleSlotsTests : IDisposable
 	}
 
 	[Fact]
+	public void LuckShotsAfterTheSpinLightTheLandingCellAndEachShot()
+	{
+		Build();
+		var events = JsonMapper.ToObject("[{\"type\":\"spin\",\"position\":3},{\"type\":\"luck\",\"result\":[9,20]}]");
+		Workflow.Create(events, GameSessionData.rendererMap, "spin_ok", "main_screen").Play(true);
+		Engine.Run(20f);
+		Assert.Equal(new[] { 3, 9, 20 }, Enumerable.Range(0, 24).Where(i => scene.cells[i].IsShinning));
+		Assert.Equal(20, LocalAppleSlotsData.CurrentPos);
+	}
+
+	[Fact]
 	public void Job8_NoStakeAndTooFewCoinsGiveTheirMessages()
 	{
 		Build();
