@@ -17,10 +17,6 @@ public class Record : IComparable<Record>, IComparable
 		get { return GetInteger("id"); }
 	}
 
-	public string Model {
-		get { return model; }
-	}
-
 	protected virtual string model {
 		get {
 			var name = GetType().Name;
