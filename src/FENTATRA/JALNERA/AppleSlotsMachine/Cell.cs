@@ -127,7 +127,6 @@ namespace FENTATRA.JALNERA.AppleSlotsMachine
         }
         public  void RestoreStatus()
         {
-            Show(false);
             IsShinning = false;
             Show(false);
         }
