@@ -77,12 +77,12 @@ public static class AppInfo
 	}
 
 	/// <summary>
-	/// Where asset bundles are downloaded from: the player's StreamingAssets unless set.
+	/// Where asset bundles are downloaded from: the bundles in the player's StreamingAssets unless set.
 	/// </summary>
 	public static string BundleUrl {
 		get {
 			if (bundleUrl == null) {
-				bundleUrl = new Uri(Application.streamingAssetsPath + "/").AbsoluteUri;
+				bundleUrl = new Uri(Application.streamingAssetsPath + "/Bundles/").AbsoluteUri;
 			}
 			return bundleUrl;
 		}

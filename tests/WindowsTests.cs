@@ -152,7 +152,7 @@ public class WindowsTests : IDisposable
 	[Fact]
 	public void BundlesPrimeTheBakedOneThenDownloadWithProgressAndLoadScenesAndPrefabs()
 	{
-		AppInfo.BundleUrl = BundleDir();
+		AppInfo.BundleUrl = null;
 		var loader = BundleLoader.Instance;
 		string failure = null;
 		bool ready = false;
