@@ -43,9 +43,6 @@ public static class AppInfo
 	/// </summary>
 	public static string ServerUrl {
 		get {
-			if (!Servers.ContainsKey(CurrentServer)) {
-				throw new ArgumentException("No server named " + CurrentServer + " in Resources/servers.json");
-			}
 			return Servers[CurrentServer].ToString();
 		}
 	}

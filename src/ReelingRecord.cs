@@ -35,9 +35,6 @@ public class ReelingRecord {
 	}
 
 	public string DequeueFromRandom() {
-		if (next >= random.Count) {
-			throw new InvalidOperationException("the record has no more random symbols");
-		}
 		return random[next++];
 	}
 }

@@ -54,9 +54,6 @@ public class SymbolPool : MonoBehaviour {
 		foreach (SymbolWeight w in weights) {
 			total += Math.Max(w.weight, 0);
 		}
-		if (total == 0) {
-			throw new InvalidOperationException("no symbol has a weight above 0");
-		}
 		int r = UnityEngine.Random.Range(0, total);
 		foreach (SymbolWeight w in weights) {
 			if (w.weight <= 0) continue;
@@ -76,9 +73,6 @@ public class SymbolPool : MonoBehaviour {
 			if (s.colSpan == 1 && GetSymbolLength(name) == 1 && !excludeSymbols.Contains(name)) {
 				names.Add(name);
 			}
-		}
-		if (names.Count == 0) {
-			throw new InvalidOperationException("no one-cell symbol left for a placeholder");
 		}
 		return names[UnityEngine.Random.Range(0, names.Count)];
 	}

@@ -164,6 +164,10 @@ public class AppleSlotsTests : IDisposable
 		Assert.Equal(10000, LocalData.coin);
 		Assert.Empty(Lit());
 		Assert.DoesNotContain(scene.cells, c => c.IsShinning);
+		// The machine takes stakes again after the error: the first one clears the old ones.
+		Click(Panel + "Bet (0)/Button");
+		Assert.Equal("01", Bet(0));
+		Assert.Equal("00", Bet(1));
 	}
 
 	[Fact]

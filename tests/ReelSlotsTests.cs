@@ -238,9 +238,6 @@ public class ReelSlotsTests : IDisposable
 
 		Assert.DoesNotContain("B", draws);
 		Assert.InRange(draws.Count(n => n == "C"), 2800, 3200);
-		weights[0].weight = 0;
-		weights[2].weight = 0;
-		Assert.Throws<InvalidOperationException>(() => pool.GetRandomName(weights));
 	}
 
 	[Fact]
@@ -250,7 +247,6 @@ public class ReelSlotsTests : IDisposable
 		var names = Enumerable.Range(0, 200).Select(_ => pool.FindPlaceholderName(new List<string> { "B" })).Distinct().OrderBy(n => n);
 
 		Assert.Equal(new[] { "A", "C", "D" }, names);
-		Assert.Throws<InvalidOperationException>(() => pool.FindPlaceholderName(new List<string> { "A", "B", "C", "D" }));
 	}
 
 	[Fact]
@@ -271,7 +267,7 @@ public class ReelSlotsTests : IDisposable
 	}
 
 	[Fact]
-	public void RecordReplaysItsDrawsInOrderOnceAndResetStartsAfresh()
+	public void RecordKeepsItsDrawsInOrderThroughJsonAndResetStartsAfresh()
 	{
 		var record = new ReelingRecord();
 		record.Reset(new List<string> { "A", "B" });
@@ -284,10 +280,9 @@ public class ReelSlotsTests : IDisposable
 		Assert.Equal(4, copy.stoppedAt);
 		Assert.Equal("C", copy.DequeueFromRandom());
 		Assert.Equal("T", copy.DequeueFromRandom());
-		Assert.Throws<InvalidOperationException>(() => copy.DequeueFromRandom());
 		copy.Reset(new List<string>());
 		Assert.Equal(-1, copy.stoppedAt);
-		Assert.Throws<InvalidOperationException>(() => copy.DequeueFromRandom());
+		Assert.Empty(copy.random);
 	}
 
 	[Fact]

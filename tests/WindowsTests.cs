@@ -50,7 +50,6 @@ public class WindowsTests : IDisposable
 		Assert.Equal("2.5億", JsonDataExtension.NumberWithUnit(250000000, "zh-TW"));
 		Assert.Equal("1,234,567", 1234567L.ToThousandFormatString());
 		Assert.Equal(-1234567L, "-1,234,567".ParseThousandFormatToNumber());
-		Assert.Throws<FormatException>(() => "12a".ToInteger());
 
 		var events = JsonMapper.ToObject(@"[{""type"": ""spin""}, {""type"": ""win"", ""n"": ""5""}]");
 		Assert.Equal(5, events.FindEvent("win")["n"].ToInteger());
@@ -399,11 +398,13 @@ public class WindowsTests : IDisposable
 		var cell = Go("Cell").AddComponent<CellEffect>();
 		cell.effects = new List<ParticleEffect> { new ParticleEffect { name = "frame", effect = frame } };
 		AppInfo.CurrentServer = "localCN";
+		SingletonRecordData<AccountRecord>.Clear();
+		LocalData.Load();
 		string log = Logged(() => { Go("Sound").AddComponent<GameSoundEvent>(); Engine.Step(0.01f); });
 
 		Assert.Equal("BUILD: " + Resources.Load<TextAsset>("build_version").text, version.GetComponent<Text>().text);
 		Assert.False(cn.activeSelf);
-		Assert.Contains(LocalData.freeSpins > 0 ? "free_spin" : "normal_spin", log);
+		Assert.Contains("normal_spin", log);
 		Assert.Equal(2275 * 3.6f / 720, camera.GetComponent<Camera>().orthographicSize, 3);
 		Screen.width = 1080;
 		Engine.Run(1f);

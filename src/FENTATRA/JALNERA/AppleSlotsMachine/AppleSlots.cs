@@ -536,6 +536,7 @@ namespace FENTATRA.JALNERA.AppleSlotsMachine
 		void OnError(string error, JsonData errorData)
 		{
 			spinning = false;
+			LocalAppleSlotsData.SysStatus = GameStatus.WaitForCoin;
 			//Kill all tweenes
 			DOTween.Kill ("appleslots_render_win", false);
 			DOTween.Kill ("appleslots_render_luck", false);
