@@ -14,10 +14,10 @@ public static class AppData
 	static string token;
 
 	static readonly Dictionary<string, Action<JsonData>> Models = new Dictionary<string, Action<JsonData>>() {
-		{ "account", SingletonRecordData<AccountRecord>.Update },
-		{ "game_session", SingletonRecordData<GameSessionRecord>.Update },
-		{ "game_type", GameTypeData.Update },
-		{ "user", UserRecordManager.Update },
+		{ new AccountRecord().Model, SingletonRecordData<AccountRecord>.Update },
+		{ new GameSessionRecord().Model, SingletonRecordData<GameSessionRecord>.Update },
+		{ new GameTypeRecord().Model, GameTypeData.Update },
+		{ new UserRecord().Model, UserRecordManager.Update },
 	};
 
 	/// <summary>

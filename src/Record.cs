@@ -17,6 +17,10 @@ public class Record : IComparable<Record>, IComparable
 		get { return GetInteger("id"); }
 	}
 
+	public string Model {
+		get { return model; }
+	}
+
 	protected virtual string model {
 		get {
 			var name = GetType().Name;
