@@ -9,7 +9,7 @@ using LitJson;
 /// kind in its "model" field; by default a class's model is its name without "Record", in snake case
 /// (GameSessionRecord → "game_session").
 /// </summary>
-public class Record : IComparable<Record>, IComparable
+public class Record : IComparable<Record>
 {
 	JsonData data = new JsonData();
 
@@ -89,11 +89,6 @@ public class Record : IComparable<Record>, IComparable
 	public virtual int CompareTo(Record other)
 	{
 		return ID.CompareTo(other.ID);
-	}
-
-	int IComparable.CompareTo(object other)
-	{
-		return CompareTo((Record)other);
 	}
 }
 
