@@ -114,6 +114,8 @@ public class Reel : MonoBehaviour {
     _stepIndex = 0;
   
     Move();
+    // A Stop or Snap recorded before the first step is re-issued here.
+    ReplayStopAndSnap();
   }
 
   public void SetResult(List<string> result) {
@@ -309,6 +311,10 @@ public class Reel : MonoBehaviour {
     if (!debugging) 
       Move();
 
+    ReplayStopAndSnap();
+  }
+
+  private void ReplayStopAndSnap() {
     if (_isReplay) {
       // During replay, Stop and Snap are re-issued at the same step indexes at which they were
       // recorded, which reproduces the same final layout.

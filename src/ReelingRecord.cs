@@ -4,8 +4,8 @@ using LitJson;
 
 /// <summary>
 /// Recording of one reel spin: the initial grid (row 0 up), the result, every random symbol name
-/// drawn, in draw order, and the step indexes at which Stop and Snap came. Steps count from 1, so
-/// the default -1 means "never".
+/// drawn, in draw order, and the step indexes at which Stop and Snap came (0 before the first
+/// step); the default -1 means "never".
 /// </summary>
 [Serializable]
 public class ReelingRecord {

@@ -185,6 +185,8 @@ public class ReelSlotsTests : IDisposable
 	public void RecordedSpinReplaysOnAnotherMachineToTheSameGrid()
 	{
 		var source = SlotsScene.BuildSlots("Slots");
+		// The first reel stops before its first step.
+		source.stoppingDelay = 0;
 		int finished = 0;
 		source.onSpinFinished.AddListener(() => finished++);
 		SlotsScene.Spin(source, "{\"result\": " + Result + "}");
