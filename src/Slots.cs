@@ -181,8 +181,9 @@ public abstract class Slots : MonoBehaviour {
 	protected void SetSpinData (JsonData spinData) {
 		this.spinData = spinData;
 		if(spinData.ContainsKey("rounds")) {
-			// n_of_rounds keeps its previous value when the data has no "rounds" key.
 			n_of_rounds = spinData ["rounds"].Count;
+		} else {
+			n_of_rounds = 0;
 		}
 	}
 

@@ -160,6 +160,8 @@ public class ReelSlotsTests : IDisposable
 		Assert.Equal(new long[] { 30, 60 }, lastWins);
 		Assert.StartsWith("2 ", Line(slots, "round:"));
 		Assert.Contains("-1_1", Line(slots, "blinking:").Split(' '));
+		// A plain spin after the respin has no rounds.
+		SlotsScene.Spin(slots, "{\"result\": " + Result + "}");
 	}
 
 	[Fact]
