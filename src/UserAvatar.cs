@@ -63,7 +63,7 @@ public class UserAvatar : MonoBehaviour {
     }
 
     if (AvatarType(path) == "local") {
-      return Resources.Load<Sprite>(path);
+      return Resources.Load<Sprite>(path.Equals("N/A") ? "m001" : path);
     }
     return null;
   }

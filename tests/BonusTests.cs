@@ -77,7 +77,7 @@ public class BonusTests : IDisposable
 		var data = JsonMapper.ToObject(@"{""round"": 1, ""winners"": [
 			{""user_id"": 7, ""user_name"": ""Ann"", ""avatar"": ""m001"", ""bet"": 1500, ""multiple"": 12},
 			{""user_id"": null, ""multiple"": 20},
-			{""user_id"": 9, ""user_name"": ""Bo"", ""avatar"": ""m001"", ""bet"": 250, ""multiple"": 29}]}");
+			{""user_id"": 9, ""user_name"": ""Bo"", ""avatar"": ""N/A"", ""bet"": 250, ""multiple"": 29}]}");
 
 		wheel.Initialize(data);
 		Assert.Equal(new[] { 12, 20, 29 }, new[] { wheel.Choices[2], wheel.Choices[4], wheel.Choices[6] });
@@ -92,6 +92,7 @@ public class BonusTests : IDisposable
 		Assert.NotNull(winners[0].transform.Find("avatar/profilebg").GetComponent<Image>().sprite);
 		Assert.False(winners[1].transform.Find("avatar").gameObject.activeSelf);
 		Assert.Equal("250", winners[2].transform.Find("Bet").GetComponent<Text>().text);
+		Assert.Equal("m001", winners[2].transform.Find("avatar").GetComponent<Image>().sprite.name);
 
 		wheel.Rotate();
 		Engine.Run(8.1f);
