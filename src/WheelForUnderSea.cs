@@ -70,8 +70,7 @@ public class WheelForUnderSea : MonoBehaviour {
 			var clone = Instantiate(this.MultipleSample, this.MultipleSample.transform.position, this.MultipleSample.transform.rotation) as GameObject;
 			clone.transform.SetParent(this.board);
 			clone.transform.localScale = new Vector3(1, 1, 1);
-			// Integer division before the float add; exact only because 360 divides evenly by 16.
-			clone.transform.Rotate(0, 0, (360 * i / Choices.Count + 11.25f));
+			clone.transform.Rotate(0, 0, (360f * i / Choices.Count + 11.25f));
 			this.RenderMultipleItem(i, clone);
 		}
 		//hide the sample wheel cell

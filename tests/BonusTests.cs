@@ -83,6 +83,7 @@ public class BonusTests : IDisposable
 		Assert.Equal(new[] { 12, 20, 29 }, new[] { wheel.Choices[2], wheel.Choices[4], wheel.Choices[6] });
 		Assert.All(wheel.Choices, m => Assert.InRange(m, 10, 29));
 		Assert.Equal(wheel.Choices[4].ToString(), wheel.board.GetChild(4).GetComponent<Text>().text);
+		AssertAngle(33.75f, wheel.board.GetChild(1).localRotation.eulerAngles.z);
 
 		var winners = wheel.GetComponentsInChildren<WinnerButton>();
 		Assert.Equal(3, winners.Length);
