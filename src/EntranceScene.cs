@@ -12,6 +12,11 @@ public class EntranceScene : Scene<EntranceViewModel>
 
     private System.Action m_ConnectCallback;
 
+    void Start()
+    {
+        _showGoogle();
+    }
+
     /// <summary>
     /// Turns on exactly one of the two Google objects by social sign-in state, and never turns the
     /// other off.

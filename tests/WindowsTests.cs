@@ -251,7 +251,11 @@ public class WindowsTests : IDisposable
 		scene.googleConnected = Go("Connected", root.transform);
 		scene.googleConnect.SetActive(false);
 		scene.googleConnected.SetActive(false);
+		FB.LogOut();
 		root.SetActive(true);
+		Engine.Step(0.01f);
+		Assert.True(scene.googleConnect.activeSelf);
+		Assert.False(scene.googleConnected.activeSelf);
 
 		var model = scene.viewModel;
 		int sets = 0, fired = 0;
@@ -268,13 +272,9 @@ public class WindowsTests : IDisposable
 		typeof(ViewModel).GetMethod("FireEvent", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(model, new object[] { "ready" });
 		Assert.Equal(1, fired);
 
-		MethodInfo showGoogle = typeof(EntranceScene).GetMethod("_showGoogle", BindingFlags.Instance | BindingFlags.NonPublic);
-		FB.LogOut();
-		showGoogle.Invoke(scene, null);
-		Assert.True(scene.googleConnect.activeSelf);
-		Assert.False(scene.googleConnected.activeSelf);
 		root.AddComponent<LoginService>().LoginFB();
-		showGoogle.Invoke(scene, null);
+		Go("Entrance (1)").AddComponent<EntranceScene>().googleConnected = scene.googleConnected;
+		Engine.Step(0.01f);
 		Assert.True(scene.googleConnected.activeSelf);
 	}
 
