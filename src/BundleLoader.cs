@@ -167,12 +167,13 @@ public class BundleLoader: MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Created on first use and kept across scene loads.
+	/// Created on first use, handing its progress on to GameTypeData, and kept across scene loads.
 	/// </summary>
 	public static BundleLoader Instance {
 		get {
 			if (_instance == null) {
 				_instance = new GameObject ("BundleLoader").AddComponent<BundleLoader>();
+				_instance.OnDownloadProgress.AddListener (GameTypeData.UpdateDownloadProgress);
 				DontDestroyOnLoad (_instance.gameObject);
 			}
 			return _instance;

@@ -46,5 +46,6 @@ public class GameTypeData {
     }
 
     static public void UpdateDownloadProgress( string bundle, float progress ) {
+        onDownloadProgress( bundle ).Invoke( progress );
     }
 }

@@ -162,7 +162,6 @@ public class WindowsTests : IDisposable
 		Assert.True(loader.IsCached("Lobby"));
 
 		var progress = new List<float>();
-		loader.OnDownloadProgress.AddListener((bundle, p) => GameTypeData.onDownloadProgress(bundle).Invoke(p));
 		GameTypeData.onDownloadProgress("UnderSea").AddListener(progress.Add);
 		bool done = false;
 		loader.StartDownloadBundles(new List<string> { "Lobby", "UnderSea" }, () => done = true, (e, d) => failure = e);
