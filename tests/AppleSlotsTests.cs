@@ -197,11 +197,15 @@ public class AppleSlotsTests : IDisposable
 	public void Job10_LobbyEndsTheSpinAndLoadsTheLobby()
 	{
 		Build();
+		var spins = Record("spin");
 		Click(Panel + "BetAll");
-		Click(Spin);
+		Hold(Spin, 1.2f);
+		// The lobby is clicked in the wait before the next auto spin, which must not start.
+		for (int i = 0; i < 1200 && LocalAppleSlotsData.SysStatus != GameStatus.WaitForCoin; i++) Engine.Step(1f / 60);
 		Engine.Run(1f);
 		Click("AppleSlots/BtnLobby");
 		Engine.Run(0.5f);
+		Assert.Single(spins);
 		Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
 		Assert.Null(GameObject.Find("AppleSlots"));
 		Assert.Equal(0, DOTween.KillAll());

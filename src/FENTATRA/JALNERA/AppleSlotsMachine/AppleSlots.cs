@@ -106,6 +106,7 @@ namespace FENTATRA.JALNERA.AppleSlotsMachine
 				DOTween.Kill ("appleslots_render_luck", false);
 				DOTween.Kill ("appleslots_render_spin", false);
 				DOTween.Kill ("appleslots_render_step", false);
+				DOTween.Kill ("appleslots_auto_spin", false);
 				// Completing the remaining tweens runs their callbacks before the scene changes.
 				DOTween.CompleteAll (false);
 				MasterAudio.FireCustomEvent ("appslots_stop_play");
@@ -163,6 +164,7 @@ namespace FENTATRA.JALNERA.AppleSlotsMachine
 				var seq = DOTween.Sequence();
 				seq.AppendInterval(2f);
 				seq.OnComplete(Spin);
+				seq.SetId("appleslots_auto_spin");
 				if (Debug.isDebugBuild) {
 					Debug.Log("Try auto spin");
 				}
@@ -555,6 +557,7 @@ namespace FENTATRA.JALNERA.AppleSlotsMachine
 
 		public void TestButtonClick()
 		{
+			DOTween.Kill ("appleslots_auto_spin", false);
 			DOTween.CompleteAll (false);
 			MasterAudio.FireCustomEvent ("appslots_stop_play");
 			SceneManager.LoadSceneAsync ("TestPad");
