@@ -12,6 +12,7 @@ using UnityEngine.UI;
 /// the bet panel ("Bet (0)".."Bet (7)", "BetAll", "BetBox/DecreaseBet|IncreaseBet",
 /// "Spin/BtnSpin|BtnStopAuto"), "BtnLobby" and "TestButton". It starts the game-server stand-in
 /// on the port of the server that the scene's data file names; AppleSlots' Awake logs in.
+/// The scene becomes the active one, so a reload (ErrorHandler's RELOAD) names it.
 /// </summary>
 public class AppleSlotsScene : IScene
 {
@@ -20,12 +21,19 @@ public class AppleSlotsScene : IScene
 	public readonly List<Cell> cells = new List<Cell>();
 	public readonly List<BetCell> betCells = new List<BetCell>();
 
+	bool serverStarted;
+
+	// Also the host's part when the game loads the scene again: the server keeps running.
 	public void Build()
 	{
+		UnityEngine.SceneManagement.SceneManager.LoadScene("AppleSlots");
+		cells.Clear();
+		betCells.Clear();
 		var dataFile = Resources.Load<TextAsset>("AppleSlots");
 		var servers = JsonMapper.ToObject(Resources.Load<TextAsset>("servers").text);
 		var server = servers[JsonMapper.ToObject(dataFile.text)["server_name"].ToString()].ToString();
-		GameServer.Start(new Uri(server).Port);
+		if (!serverStarted) GameServer.Start(new Uri(server).Port);
+		serverStarted = true;
 
 		// Roots stay inactive while the scene is put together, so Awake sees it whole, as on a load.
 		var prefabs = new GameObject("Prefabs");

@@ -51,6 +51,8 @@ public static class Program
 				break;
 			}
 			for (int i = 0; i < 3; i++) Engine.Step(1f / 60);
+			// The host loads the scene's objects again when the game reloads it (its root is named as the scene).
+			if (GameObject.Find(name) == null && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == name) scene.Build();
 		}
 		return 0;
 	}

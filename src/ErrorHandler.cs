@@ -91,5 +91,14 @@ public static class ErrorHandler {
 
 		DialogBox.Show(title, description, labels, actions, null);
 	}
-    private static void ShowReload(LitJson.JsonData errorData) { }
+	// The account is let go and the active scene loaded again, so the scene's own start logs in again.
+	private static void ShowReload(LitJson.JsonData errorData)
+	{
+		string title = errorData ["title"].ToString ();
+		string description = errorData ["description"].ToString ();
+		DialogBox.Show(title, description, I2.Loc.ScriptLocalization.Get("ok"), () => {
+			SingletonRecordData<AccountRecord>.Clear();
+			UnityEngine.SceneManagement.SceneManager.LoadScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		}, null);
+	}
 }

@@ -168,6 +168,22 @@ public class AppleSlotsTests : IDisposable
 		Click(Panel + "Bet (0)/Button");
 		Assert.Equal("01", Bet(0));
 		Assert.Equal("00", Bet(1));
+
+		// A restarted server knows no session: RELOAD's OK loads the scene again, which logs in again.
+		Click("DialogBox/OK");
+		GameServer.Start(new Uri(AppInfo.ServerUrl).Port);
+		Click(Spin);
+		Engine.Run(1f);
+		Assert.Equal("Session expired", Window("DialogBox", "Title"));
+		Click("DialogBox/OK");
+		Assert.Null(GameObject.Find("AppleSlots"));
+		Assert.Equal("AppleSlots", SceneManager.GetActiveScene().name);
+		scene.Build();
+		var spins = Record("spin");
+		Click(Panel + "Bet (0)/Button");
+		Click(Spin);
+		Engine.Run(1f);
+		Assert.Single(spins);
 	}
 
 	[Fact]
