@@ -204,7 +204,7 @@ public class AppleSlotsTests : IDisposable
 		Engine.Run(0.5f);
 		Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
 		Assert.Null(GameObject.Find("AppleSlots"));
-		Assert.Equal(0, DOTween.KillAll());
+		Assert.Equal(0, DOTween.CompleteAll(false));
 	}
 
 	[Fact]

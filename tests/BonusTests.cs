@@ -82,7 +82,7 @@ public class BonusTests : IDisposable
 		wheel.Initialize(data);
 		Assert.Equal(new[] { 12, 20, 29 }, new[] { wheel.Choices[2], wheel.Choices[4], wheel.Choices[6] });
 		Assert.All(wheel.Choices, m => Assert.InRange(m, 10, 29));
-		Assert.Equal(wheel.Choices[4].ToString(), wheel.board.GetChild(4).GetComponent<Text>().text);
+		Assert.Equal(wheel.Choices[4].ToString(), wheel.board.GetComponentsInChildren<Text>()[4].text);
 
 		var winners = wheel.GetComponentsInChildren<WinnerButton>();
 		Assert.Equal(3, winners.Length);

@@ -12,8 +12,6 @@ public class DataTests : IDisposable
 	public DataTests()
 	{
 		Engine.Reset();
-		PlayerPrefs.DeleteAll();
-		FB.LogOut();
 		SingletonRecordData<AccountRecord>.Clear();
 		SingletonRecordData<GameSessionRecord>.Clear();
 		AppInfo.CurrentServer = "local";

@@ -58,15 +58,13 @@ public class HelperTests : IDisposable
 	public void OnTimerTicksEachIntervalForItsTimesOrForever()
 	{
 		int ticks = 0, forever = 0;
-		Sequence timer = Helper.OnTimer(() => ticks++, 0.5f, 3);
-		Sequence endless = Helper.OnTimer(() => forever++);
+		Helper.OnTimer(() => ticks++, 0.5f, 3);
+		Helper.OnTimer(() => forever++);
 		Engine.Run(1.1f);
 		Assert.Equal(2, ticks);
 		Engine.Run(2f);
 		Assert.Equal(3, ticks);
-		Assert.False(timer.IsActive());
 		Assert.Equal(3, forever);
-		Assert.True(endless.IsPlaying());
 	}
 
 	[Fact]

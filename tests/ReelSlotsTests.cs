@@ -150,7 +150,9 @@ public class ReelSlotsTests : IDisposable
 		var lastWins = new List<long>();
 		UnityEngine.Events.UnityAction onLastWin = () => lastWins.Add(LocalData.lastWin);
 		LocalData.onSet("last_win").AddListener(onLastWin);
-		RunUntil(() => { maxX = Math.Max(maxX, slots.board.position.x); return !actions.IsActive(); }, 30);
+		bool done = false;
+		actions.OnComplete(() => done = true);
+		RunUntil(() => { maxX = Math.Max(maxX, slots.board.position.x); return done; }, 30);
 		LocalData.onSet("last_win").RemoveListener(onLastWin);
 
 		Assert.Equal(originX + 2 * 1.3f, maxX, 3);

@@ -23,8 +23,6 @@ public class WindowsTests : IDisposable
 		AppInfo.Locale = "en";
 		AppInfo.CurrentServer = null;
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-		PlayerPrefs.DeleteAll();
-		Caching.ClearCache();
 	}
 	public void Dispose() { Engine.Reset(); }
 
@@ -269,7 +267,6 @@ public class WindowsTests : IDisposable
 		Assert.Equal(1, fired);
 
 		MethodInfo showGoogle = typeof(EntranceScene).GetMethod("_showGoogle", BindingFlags.Instance | BindingFlags.NonPublic);
-		FB.LogOut();
 		showGoogle.Invoke(scene, null);
 		Assert.True(scene.googleConnect.activeSelf);
 		Assert.False(scene.googleConnected.activeSelf);
@@ -297,12 +294,12 @@ public class WindowsTests : IDisposable
 		BonusTests.Set(list, "_scrollbar", scrollbar);
 		root.SetActive(true);
 		Engine.Step(0.01f);
-		Assert.Equal(0, content.transform.childCount);
+		Assert.Empty(content.transform);
 
 		scrollbar.value = 0.05f;
 		for (int i = 0; i < 5; i++) list.Add();
 		Assert.Equal(300f, content.GetComponent<RectTransform>().sizeDelta.y);
-		Assert.Equal(60f, content.transform.GetChild(4).GetComponent<LayoutElement>().preferredHeight);
+		Assert.Equal(60f, content.GetComponentsInChildren<LayoutElement>()[4].preferredHeight);
 		Engine.Run(0.2f);
 		Assert.Equal(0.05f, scrollbar.value);
 		list.Add();
@@ -358,7 +355,6 @@ public class WindowsTests : IDisposable
 		Press("Zoom Out");
 		Engine.Run(2.1f);
 		Assert.Equal(0.007f, zoom.transform.localScale.x, 4);
-		FB.LogOut();
 		Press("login");
 		Assert.True(FB.IsLoggedIn);
 		Assert.Contains("RawResult", Logged(() => Press("token refresh")));

@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace BestHTTP
 {
-	public enum HTTPMethods { Get, Head, Post, Put, Delete, Patch }
+	public enum HTTPMethods { Get, Post, Put }
 
 	public delegate void OnRequestFinishedDelegate(HTTPRequest originalRequest, HTTPResponse response);
 
@@ -16,20 +16,17 @@ namespace BestHTTP
 	{
 		static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
+		readonly Uri uri;
+		readonly HTTPMethods method;
 		readonly OnRequestFinishedDelegate callback;
 		List<KeyValuePair<string, string>> fields;
-
-		public Uri Uri { get; private set; }
-		public HTTPMethods MethodType { get; private set; }
-		// Set when the request failed before any answer came (the callback then gets a null response).
-		public Exception Exception { get; private set; }
 
 		public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback) : this(uri, HTTPMethods.Get, callback) { }
 
 		public HTTPRequest(Uri uri, HTTPMethods method, OnRequestFinishedDelegate callback)
 		{
-			Uri = uri;
-			MethodType = method;
+			this.uri = uri;
+			this.method = method;
 			this.callback = callback;
 		}
 
@@ -50,13 +47,13 @@ namespace BestHTTP
 		{
 			HTTPResponse response = null;
 			try {
-				var message = new HttpRequestMessage(new HttpMethod(MethodType.ToString().ToUpperInvariant()), Uri);
+				var message = new HttpRequestMessage(new HttpMethod(method.ToString().ToUpperInvariant()), uri);
 				if (fields != null) message.Content = new FormUrlEncodedContent(fields);
 				using (var reply = await Client.SendAsync(message).ConfigureAwait(false)) {
 					response = new HTTPResponse((int)reply.StatusCode, await reply.Content.ReadAsByteArrayAsync().ConfigureAwait(false));
 				}
-			} catch (Exception e) {
-				Exception = e;
+			} catch (Exception) {
+				// A request that failed before any answer came gets a null response.
 			}
 			Engine.Post(() => { if (callback != null) callback(this, response); });
 		}

@@ -31,10 +31,6 @@ namespace DG.Tweening
 			return t;
 		}
 		public static T Pause<T>(this T t) where T : Tween { t.Root.playing = false; return t; }
-		public static void Kill(this Tween t, bool complete = false) { t.Root.Kill(complete); }
-		public static void Complete(this Tween t) { if (t.Root.loops >= 0) t.Root.End(false); }
-		public static bool IsActive(this Tween t) { Tween r = t.Root; return !r.killed && !r.done; }
-		public static bool IsPlaying(this Tween t) { return t.IsActive() && t.Root.playing; }
 	}
 
 	public static class ShortcutExtensions

@@ -17,7 +17,7 @@ namespace DG.Tweening
 	public enum RotateMode { Fast }
 
 	// One loop lasts Duration; a root tween advances by the frame time, a nested one by its sequence.
-	// Pause/Play/Kill/Complete on a nested tween act on its root.
+	// Pause/Play on a nested tween act on its root.
 	public abstract class Tween
 	{
 		internal const float Eps = 1e-5f;
@@ -282,11 +282,6 @@ namespace DG.Tweening
 		public static int CompleteAll(bool withCallbacks)
 		{
 			return Each(t => t.loops >= 0, t => t.End(withCallbacks));
-		}
-
-		public static int KillAll()
-		{
-			return Each(t => true, t => t.Kill(false));
 		}
 
 		static int Each(Predicate<Tween> match, Action<Tween> act)

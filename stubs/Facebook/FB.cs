@@ -32,20 +32,18 @@ namespace Facebook.Unity
 		public string TokenString { get; private set; }
 		public string UserId { get; private set; }
 		public IEnumerable<string> Permissions { get; private set; }
-		public DateTime ExpirationTime { get; internal set; }
 
 		internal AccessToken(string tokenString, string userId, IEnumerable<string> permissions)
 		{
 			TokenString = tokenString;
 			UserId = userId;
 			Permissions = permissions.ToList();
-			ExpirationTime = DateTime.UtcNow.AddDays(60);
 		}
 
 		internal string ToJson()
 		{
-			return string.Format("{{\"access_token\":\"{0}\",\"user_id\":\"{1}\",\"permissions\":\"{2}\",\"expiration_timestamp\":{3}}}",
-				TokenString, UserId, string.Join(",", Permissions), new DateTimeOffset(ExpirationTime).ToUnixTimeSeconds());
+			return string.Format("{{\"access_token\":\"{0}\",\"user_id\":\"{1}\",\"permissions\":\"{2}\"}}",
+				TokenString, UserId, string.Join(",", Permissions));
 		}
 	}
 
@@ -83,11 +81,6 @@ namespace Facebook.Unity
 			if (callback != null) callback(new Result { RawResult = token.ToJson(), AccessToken = token });
 		}
 
-		public static void LogOut()
-		{
-			AccessToken.CurrentAccessToken = null;
-		}
-
 		public sealed class Mobile
 		{
 			public static void RefreshCurrentAccessToken(FacebookDelegate<IAccessTokenRefreshResult> callback)
@@ -98,7 +91,6 @@ namespace Facebook.Unity
 					result.Error = "No active access token";
 					result.RawResult = "{\"error\":\"No active access token\"}";
 				} else {
-					token.ExpirationTime = DateTime.UtcNow.AddDays(60);
 					result.RawResult = token.ToJson();
 				}
 				if (callback != null) callback(result);

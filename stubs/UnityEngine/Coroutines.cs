@@ -18,7 +18,6 @@ namespace UnityEngine
 	{
 		internal bool done;
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1f : 0f; } }
 	}
 
 	// What StartCoroutine returns: one running coroutine with its stack of nested enumerators.

@@ -93,6 +93,7 @@ namespace UnityEngine
 			}
 		}
 
+		// Also clears PlayerPrefs, the bundle cache and the Facebook login, as a fresh start of the app.
 		public static void Reset()
 		{
 			pendingDestroy.Clear();
@@ -104,6 +105,9 @@ namespace UnityEngine
 			while (posted.TryDequeue(out _)) { }
 			TweenReset?.Invoke();
 			AssetBundle.loaded.Clear();
+			Caching.cache.Clear();
+			PlayerPrefs.store.Clear();
+			Facebook.Unity.AccessToken.CurrentAccessToken = null;
 			SceneManagement.SceneManager.Reset();
 			Time.Reset();
 			Screen.width = 720; Screen.height = 1280;
@@ -211,7 +215,7 @@ namespace UnityEngine
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor, WebGLPlayer }
+	public enum RuntimePlatform { OSXEditor, WindowsEditor, IPhonePlayer, LinuxPlayer, LinuxEditor }
 
 	public static class Application
 	{
@@ -231,14 +235,13 @@ namespace UnityEngine
 
 	public static class PlayerPrefs
 	{
-		static readonly Dictionary<string, object> store = new Dictionary<string, object>();
+		internal static readonly Dictionary<string, object> store = new Dictionary<string, object>();
 		public static bool HasKey(string key) { return store.ContainsKey(key); }
 		public static int GetInt(string key) { return store.TryGetValue(key, out object v) && v is int i ? i : 0; }
 		public static void SetInt(string key, int value) { store[key] = value; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return store.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
 		public static void SetString(string key, string value) { store[key] = value; }
-		public static void DeleteAll() { store.Clear(); }
 	}
 
 	public static class GUI

@@ -79,7 +79,6 @@ namespace UnityEngine
 		internal static string Key(string url, int version) { return url + "#" + version; }
 		public static bool ready { get { return true; } }
 		public static bool IsVersionCached(string url, int version) { return cache.ContainsKey(Key(url, version)); }
-		public static bool ClearCache() { cache.Clear(); return true; }
 	}
 
 	// A bundle file is a blank placeholder: a bundle named X holds scene X and hands out named prefabs.
