@@ -32,7 +32,6 @@ public static class GameServer
 	static Dictionary<string, Account> tokens, devices;
 	static HashSet<string> paid;
 	static JsonNode config;
-	static byte[] avatar;
 
 	public static void Start(int port)
 	{
@@ -77,7 +76,8 @@ public static class GameServer
 		var request = context.Request;
 		var path = request.Url.AbsolutePath.Trim('/');
 		if (request.HttpMethod == "GET" && path.StartsWith("avatars/") && path.EndsWith(".png")) {
-			Send(context, 200, "image/png", Avatar());
+			// Every avatar is the blank placeholder picture shipped beside the stand-in.
+			Send(context, 200, "image/png", File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "GameServer", "avatar.png")));
 			return;
 		}
 		var form = HttpUtility.ParseQueryString(new StreamReader(request.InputStream).ReadToEnd());
@@ -274,45 +274,5 @@ public static class GameServer
 		context.Response.ContentLength64 = body.Length;
 		context.Response.OutputStream.Write(body, 0, body.Length);
 		context.Response.Close();
-	}
-
-	// A 200 x 200 grey PNG, encoded once.
-	static byte[] Avatar()
-	{
-		lock (gate) {
-			if (avatar != null) return avatar;
-			const int size = 200;
-			var raw = new byte[size * (size * 3 + 1)];
-			for (int y = 0; y < size; y++)
-				for (int x = 0; x < size * 3; x++) raw[y * (size * 3 + 1) + 1 + x] = 0x80;
-			var packed = new MemoryStream();
-			using (var z = new System.IO.Compression.ZLibStream(packed, System.IO.Compression.CompressionLevel.Optimal, true)) z.Write(raw, 0, raw.Length);
-			var png = new MemoryStream();
-			png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
-			var header = new byte[13];
-			header[3] = size; header[7] = size; header[8] = 8; header[9] = 2;
-			Chunk(png, "IHDR", header);
-			Chunk(png, "IDAT", packed.ToArray());
-			Chunk(png, "IEND", new byte[0]);
-			return avatar = png.ToArray();
-		}
-	}
-
-	static void Chunk(Stream s, string type, byte[] data)
-	{
-		var body = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
-		s.Write(BigEndian((uint)data.Length), 0, 4);
-		s.Write(body, 0, body.Length);
-		uint crc = 0xFFFFFFFF;
-		foreach (var b in body) {
-			crc ^= b;
-			for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-		}
-		s.Write(BigEndian(~crc), 0, 4);
-	}
-
-	static byte[] BigEndian(uint v)
-	{
-		return new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
 	}
 }
