@@ -17,7 +17,7 @@ public static class AppInfo
 	static JsonData Servers {
 		get {
 			if (servers == null) {
-				servers = JsonMapper.ToObject(Resources.Load<TextAsset>("servers").text);
+				servers = Helper.LoadJsonFile("servers");
 			}
 			return servers;
 		}

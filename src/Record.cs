@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using LitJson;
@@ -34,9 +33,6 @@ public class Record : IComparable<Record>
 	/// </summary>
 	public void Update(JsonData data)
 	{
-		if (data == null || !data.IsObject) {
-			return;
-		}
 		foreach (string key in data.Keys) {
 			this.data[key] = data[key];
 		}
@@ -62,11 +58,7 @@ public class Record : IComparable<Record>
 		if (value == null) {
 			return 0;
 		}
-		if (value.IsDouble) {
-			return (long)(double)value;
-		}
-		long n;
-		return long.TryParse(value.ToString(), NumberStyles.Integer, CultureInfo.InvariantCulture, out n) ? n : 0;
+		return long.Parse(value.ToString(), CultureInfo.InvariantCulture);
 	}
 
 	public int GetInteger(string key)
@@ -101,20 +93,15 @@ public class UserRecord : Record
 
 public static class UserRecordManager
 {
-	static Dictionary<int, UserRecord> users = new Dictionary<int, UserRecord>();
+	static RecordCollection<UserRecord> users = new RecordCollection<UserRecord>();
 
 	public static UserRecord Find(int id)
 	{
-		UserRecord user;
-		return users.TryGetValue(id, out user) ? user : null;
+		return users.Find(id);
 	}
 
 	public static void Update(JsonData data)
 	{
-		var id = (int)data["id"];
-		if (!users.ContainsKey(id)) {
-			users[id] = new UserRecord();
-		}
-		users[id].Update(data);
+		users.Update(data);
 	}
 }

@@ -52,11 +52,10 @@ public class SymbolPool : MonoBehaviour {
 	public string GetRandomName(List<SymbolWeight> weights) {
 		int total = 0;
 		foreach (SymbolWeight w in weights) {
-			total += Math.Max(w.weight, 0);
+			total += w.weight;
 		}
 		int r = UnityEngine.Random.Range(0, total);
 		foreach (SymbolWeight w in weights) {
-			if (w.weight <= 0) continue;
 			if (r < w.weight) return w.name;
 			r -= w.weight;
 		}
