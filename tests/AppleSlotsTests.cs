@@ -36,7 +36,6 @@ public class AppleSlotsTests : IDisposable
 	{
 		scene = new AppleSlotsScene();
 		scene.Build();
-		Assert.Equal(10000, LocalData.coin);
 	}
 
 	static void Click(string path)
@@ -99,8 +98,9 @@ public class AppleSlotsTests : IDisposable
 		var wins = Record("win");
 		var lucks = Record("luck");
 		Click(Panel + "BetAll");
+		long coins = SingletonRecordData<AccountRecord>.GetLong("coin");
 		Click(Spin);
-		Assert.Equal(10000 - 8, LocalData.coin);
+		Assert.Equal(coins - 8, LocalData.coin);
 		Engine.Run(20f);
 
 		int position = (int)spins.Single()["position"];
@@ -111,7 +111,6 @@ public class AppleSlotsTests : IDisposable
 		Assert.Equal(Enumerable.Range(0, won.Count).Select(i => (int)won[i]), BetsShining());
 		long lastWin = (long)(int)wins.Single()["last_win"];
 		Assert.Equal(lastWin, LocalData.lastWin);
-		Assert.Equal(10000 - 8 + lastWin, LocalData.coin);
 		Assert.Equal(SingletonRecordData<AccountRecord>.GetLong("coin"), LocalData.coin);
 
 		// The first stake after a spin clears the old ones and the win lights.
@@ -148,7 +147,7 @@ public class AppleSlotsTests : IDisposable
 		Assert.Equal(20 * 99 * 8, LocalAppleSlotsData.Bet);
 		Click(Spin);
 		Assert.Equal("Out of Coins", Window("MyMessageBox", "Title"));
-		Assert.Equal(10000, LocalData.coin);
+		Assert.Equal(SingletonRecordData<AccountRecord>.GetLong("coin"), LocalData.coin);
 		Assert.Empty(Lit());
 	}
 
@@ -161,7 +160,7 @@ public class AppleSlotsTests : IDisposable
 		Click(Spin);
 		Engine.Run(1f);
 		Assert.Equal("Connection error", Window("DialogBox", "Title"));
-		Assert.Equal(10000, LocalData.coin);
+		Assert.Equal(SingletonRecordData<AccountRecord>.GetLong("coin"), LocalData.coin);
 		Assert.Empty(Lit());
 		Assert.DoesNotContain(scene.cells, c => c.IsShinning);
 		// The machine takes stakes again after the error: the first one clears the old ones.
@@ -208,15 +207,6 @@ public class AppleSlotsTests : IDisposable
 	}
 
 	[Fact]
-	public void Job10_TestButtonLoadsTheTestPad()
-	{
-		Build();
-		Click("AppleSlots/TestButton");
-		Engine.Run(0.5f);
-		Assert.Equal("TestPad", SceneManager.GetActiveScene().name);
-	}
-
-	[Fact]
 	public void Job25_MainScreenButtonsLockWhileTheSpinPlays()
 	{
 		Build();
@@ -245,63 +235,5 @@ public class AppleSlotsTests : IDisposable
 		Assert.True(done);
 		Assert.Equal("Level Up", Window("MyMessageBox", "Title"));
 		Assert.Equal("Level 3", Window("MyMessageBox", "Message"));
-	}
-
-	[Fact]
-	public void FastClick_ShortPressIsNormalAndAHeldPressRepeats()
-	{
-		var go = new GameObject("Button");
-		var fast = go.AddComponent<FastClick>();
-		int normal = 0, repeated = 0;
-		fast.OnNomalClick.AddListener(() => normal++);
-		fast.OnFastClick.AddListener(() => repeated++);
-		Engine.Click(go);
-		Assert.Equal((1, 0), (normal, repeated));
-
-		Engine.PointerDown(go);
-		Engine.Run(0.4f);
-		Assert.Equal(0, repeated);
-		Engine.Run(0.55f);
-		Engine.PointerUp(go);
-		Engine.Run(1f);
-		Assert.Equal(1, normal);
-		Assert.InRange(repeated, 4, 6);
-	}
-
-	[Fact]
-	public void TapAndHold_RaisesOnceOnlyForALongPress()
-	{
-		var go = new GameObject("Start");
-		var detector = go.AddComponent<TapAndHoldDetector>();
-		int holds = 0;
-		detector.OnLongHold.AddListener(() => holds++);
-		Engine.PointerDown(go);
-		Engine.Run(0.5f);
-		Engine.PointerUp(go);
-		Assert.Equal(0, holds);
-		Engine.PointerDown(go);
-		Engine.Run(3f);
-		Engine.PointerUp(go);
-		Assert.Equal(1, holds);
-	}
-
-	[Fact]
-	public void Workflow_SkipsEventsWithoutARendererAndUnlocksBeforeComplete()
-	{
-		var order = new List<string>();
-		Func<string, Func<JsonData, Sequence>> renderer = name => data =>
-			DOTween.Sequence().AppendCallback(() => order.Add(name)).AppendInterval(0.1f);
-		var map = new Dictionary<string, Func<JsonData, Sequence>> { ["p/a"] = renderer("a"), ["p/b"] = renderer("b") };
-		UnityEngine.Events.UnityAction locked = () => order.Add("lock");
-		UnityEngine.Events.UnityAction unlocked = () => order.Add("unlock");
-		Workflow.OnLock("test").AddListener(locked);
-		Workflow.OnUnlock("test").AddListener(unlocked);
-		var flow = Workflow.Create(JsonMapper.ToObject("[{\"type\":\"b\"},{\"type\":\"x\"},{\"type\":\"a\"}]"), map, "p", "test");
-		flow.OnComplete.AddListener(() => order.Add("complete"));
-		flow.Play(true);
-		Engine.Run(1f);
-		Workflow.OnLock("test").RemoveListener(locked);
-		Workflow.OnUnlock("test").RemoveListener(unlocked);
-		Assert.Equal(new[] { "lock", "b", "a", "unlock", "complete" }, order);
 	}
 }

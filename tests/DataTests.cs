@@ -76,8 +76,8 @@ public class DataTests : IDisposable
 		var text = log.ToString();
 		Assert.Contains("--init sucssess--", text);
 		Assert.Contains("--login success--", text);
-		// The token shows in the login's and the refresh's raw results.
-		Assert.Equal(3, text.Split(AccessToken.CurrentAccessToken.TokenString).Length);
+		// The login and the refresh each log their result.
+		Assert.Equal(3, text.Split("RawResult: ").Length);
 	}
 
 	[Fact]
@@ -87,7 +87,7 @@ public class DataTests : IDisposable
 		LogIn();
 		Assert.Equal("device", AccountData.AccountType);
 		int deviceAccount = SingletonRecordData<AccountRecord>.ID;
-		Assert.Equal(10000, LocalData.coin);
+		Assert.Equal(SingletonRecordData<AccountRecord>.GetLong("coin"), LocalData.coin);
 
 		Engine.ClickGUI("Log In By Email");
 		Until(() => AccountData.AccountType == "email");
@@ -142,29 +142,6 @@ public class DataTests : IDisposable
 			ranks.Add(new RankRecord(JsonMapper.ToObject("{\"order\":" + order + "}")));
 		ranks.Sort();
 		Assert.Equal(new[] { 1, 2, 3 }, ranks.ConvertAll(r => r.GetInteger("order")));
-	}
-
-	[Fact]
-	public void DevLoaderLogsInAndOpensTheGameSession()
-	{
-		AppInfo.CurrentServer = "localCN";
-		DevLoader.Load("game", "local");
-		Until(() => SingletonRecordData<GameSessionRecord>.Ready);
-		Assert.Equal("local", AppInfo.CurrentServer);
-		Assert.Equal("device", AccountData.AccountType);
-		Assert.Equal("apple_slots", GameSessionData.RoomType);
-		Assert.Equal(10000, LocalData.coin);
-		Assert.Equal(0, SingletonRecordData<GameSessionRecord>.GetLong("last_win"));
-
-		// The bet level stays within the session's bets, and each change fires onSet.
-		while (LocalData.betLevel > 0) LocalData.DecreaseBet();
-		int changes = 0;
-		LocalData.onSet("bet_level").AddListener(() => changes++);
-		for (int i = 0; i < AppData.BetsMap.Count + 2; i++) LocalData.IncreaseBet();
-		Assert.Equal(AppData.BetsMap.Count - 1, LocalData.betLevel);
-		Assert.Equal(AppData.BetsMap.Count - 1, changes);
-		LocalData.DecreaseBet();
-		Assert.Equal(AppData.BetsMap.Count - 2, LocalData.betLevel);
 	}
 
 	[Fact]

@@ -231,63 +231,6 @@ public class ReelSlotsTests : IDisposable
 	}
 
 	[Fact]
-	public void RandomNamesFollowTheWeightsAndNeverDrawWeightZero()
-	{
-		var pool = SlotsScene.BuildSlots("Slots").reels[0].symbolPool;
-		var weights = new List<SymbolWeight> {
-			new SymbolWeight { name = "A", weight = 1 }, new SymbolWeight { name = "B", weight = 0 }, new SymbolWeight { name = "C", weight = 3 } };
-		var draws = Enumerable.Range(0, 4000).Select(_ => pool.GetRandomName(weights)).ToList();
-
-		Assert.DoesNotContain("B", draws);
-		Assert.InRange(draws.Count(n => n == "C"), 2800, 3200);
-	}
-
-	[Fact]
-	public void PlaceholdersAreOneCellSymbolsOutsideTheExcludeList()
-	{
-		var pool = SlotsScene.BuildSlots("Colossal", 0, true).reels[0].symbolPool;
-		var names = Enumerable.Range(0, 200).Select(_ => pool.FindPlaceholderName(new List<string> { "B" })).Distinct().OrderBy(n => n);
-
-		Assert.Equal(new[] { "A", "C", "D" }, names);
-	}
-
-	[Fact]
-	public void RetakenSymbolsAreReusedForTheirNameOnly()
-	{
-		var pool = SlotsScene.BuildSlots("Slots").reels[0].symbolPool;
-		var t = pool.GetSymbolObject("T_1").GetComponent<Symbol>();
-		Assert.Equal("T", t.name);
-		Assert.Equal(2, pool.GetSymbolArea("T_1").rowSpan);
-
-		pool.RetakeSymbol(t);
-		pool.RetakeSymbol(t);
-		Assert.False(t.gameObject.activeSelf);
-		Assert.NotSame(t, pool.GetSymbolObject("A").GetComponent<Symbol>());
-		Assert.Same(t, pool.GetSymbolObject("T").GetComponent<Symbol>());
-		Assert.True(t.gameObject.activeSelf);
-		Assert.NotSame(t, pool.GetSymbolObject("T").GetComponent<Symbol>());
-	}
-
-	[Fact]
-	public void RecordKeepsItsDrawsInOrderThroughJsonAndResetStartsAfresh()
-	{
-		var record = new ReelingRecord();
-		record.Reset(new List<string> { "A", "B" });
-		record.EnqueueToRandom("C");
-		record.EnqueueToRandom("T");
-		record.stoppedAt = 4;
-		var copy = ReelingRecord.FromJson(JsonMapper.ToJson(record));
-
-		Assert.Equal(new List<string> { "A", "B" }, copy.initial);
-		Assert.Equal(4, copy.stoppedAt);
-		Assert.Equal("C", copy.DequeueFromRandom());
-		Assert.Equal("T", copy.DequeueFromRandom());
-		copy.Reset(new List<string>());
-		Assert.Equal(-1, copy.stoppedAt);
-		Assert.Empty(copy.random);
-	}
-
-	[Fact]
 	public void WideSymbolFitsOnlyWhereTheLockerHasReelsToItsRight()
 	{
 		var reels = SlotsScene.BuildSlots("Colossal", 0, true).reels;

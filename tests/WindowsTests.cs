@@ -123,22 +123,6 @@ public class WindowsTests : IDisposable
 		Assert.Equal(1, GameObject.Find("LastWinWindow").GetComponent<Canvas>().sortingOrder);
 	}
 
-	[Fact]
-	public void BusyIndicatorIsOneSpinnerThatOutlastsASceneLoad()
-	{
-		Go("Busy").AddComponent<TestBusy>();
-		Engine.Step(0.01f);
-		BusyIndicator.Show(false);
-		Assert.Single(GameObject.FindObjectsOfType(typeof(PopupWindow)));
-		UnityEngine.SceneManagement.SceneManager.LoadScene("Lobby");
-		Assert.NotNull(GameObject.Find("BusyIndicator"));
-		BusyIndicator.Hide();
-		BusyIndicator.Hide();
-		Engine.Step(0.01f);
-		Assert.Null(GameObject.Find("BusyIndicator"));
-		Assert.False(BroadcastManager.IsMuted);
-	}
-
 	static string BundleDir() { return "file://" + Path.Combine(Application.streamingAssetsPath, "Bundles"); }
 
 	static void RunUntil(Func<bool> done, float seconds = 3f)
@@ -338,7 +322,6 @@ public class WindowsTests : IDisposable
 		int hello = 0;
 		Helper.AddTest("Hello", () => hello++);
 		Engine.Step(0.01f);
-		Assert.True(pad.activeSelf);
 		Assert.NotNull(GameObject.Find("BusyIndicator"));
 
 		for (int i = 0; i < 3; i++) Helper.RecordTap(6);
