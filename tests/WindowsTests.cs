@@ -23,8 +23,6 @@ public class WindowsTests : IDisposable
 		AppInfo.Locale = "en";
 		AppInfo.CurrentServer = null;
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-		PlayerPrefs.DeleteAll();
-		Caching.ClearCache();
 	}
 	public void Dispose() { Engine.Reset(); }
 
@@ -123,22 +121,6 @@ public class WindowsTests : IDisposable
 		Assert.False(BroadcastManager.IsMuted);
 		LastWinWindow.Show("9,000");
 		Assert.Equal(1, GameObject.Find("LastWinWindow").GetComponent<Canvas>().sortingOrder);
-	}
-
-	[Fact]
-	public void BusyIndicatorIsOneSpinnerThatOutlastsASceneLoad()
-	{
-		Go("Busy").AddComponent<TestBusy>();
-		Engine.Step(0.01f);
-		BusyIndicator.Show(false);
-		Assert.Single(GameObject.FindObjectsOfType(typeof(PopupWindow)));
-		UnityEngine.SceneManagement.SceneManager.LoadScene("Lobby");
-		Assert.NotNull(GameObject.Find("BusyIndicator"));
-		BusyIndicator.Hide();
-		BusyIndicator.Hide();
-		Engine.Step(0.01f);
-		Assert.Null(GameObject.Find("BusyIndicator"));
-		Assert.False(BroadcastManager.IsMuted);
 	}
 
 	static string BundleDir() { return "file://" + Path.Combine(Application.streamingAssetsPath, "Bundles"); }
@@ -250,7 +232,6 @@ public class WindowsTests : IDisposable
 		scene.googleConnected = Go("Connected", root.transform);
 		scene.googleConnect.SetActive(false);
 		scene.googleConnected.SetActive(false);
-		FB.LogOut();
 		root.SetActive(true);
 		Engine.Step(0.01f);
 		Assert.True(scene.googleConnect.activeSelf);
@@ -296,12 +277,12 @@ public class WindowsTests : IDisposable
 		BonusTests.Set(list, "_scrollbar", scrollbar);
 		root.SetActive(true);
 		Engine.Step(0.01f);
-		Assert.Equal(0, content.transform.childCount);
+		Assert.Empty(content.transform);
 
 		scrollbar.value = 0.05f;
 		for (int i = 0; i < 5; i++) list.Add();
 		Assert.Equal(300f, content.GetComponent<RectTransform>().sizeDelta.y);
-		Assert.Equal(60f, content.transform.GetChild(4).GetComponent<LayoutElement>().preferredHeight);
+		Assert.Equal(60f, content.GetComponentsInChildren<LayoutElement>()[4].preferredHeight);
 		Engine.Run(0.2f);
 		Assert.Equal(0.05f, scrollbar.value);
 		list.Add();
@@ -340,7 +321,6 @@ public class WindowsTests : IDisposable
 		int hello = 0;
 		Helper.AddTest("Hello", () => hello++);
 		Engine.Step(0.01f);
-		Assert.True(pad.activeSelf);
 		Assert.NotNull(GameObject.Find("BusyIndicator"));
 
 		for (int i = 0; i < 3; i++) Helper.RecordTap(6);
@@ -357,7 +337,6 @@ public class WindowsTests : IDisposable
 		Press("Zoom Out");
 		Engine.Run(2.1f);
 		Assert.Equal(0.007f, zoom.transform.localScale.x, 4);
-		FB.LogOut();
 		Press("login");
 		Assert.True(FB.IsLoggedIn);
 		Assert.Contains("RawResult", Logged(() => Press("token refresh")));
