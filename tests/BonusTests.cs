@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using DG.Tweening;
 using LitJson;
@@ -50,10 +51,12 @@ public class BonusTests : IDisposable
 		Assert.Same(sprites[1], cells[1].transform.FindChild("Image").GetComponent<Image>().sprite);
 		Assert.False(wheel.sample.activeSelf);
 
+		wheel.indexNTargetDegree = 30f;
 		wheel.Rotate(2);
 		Engine.Run(6.1f);
-		// Cell 0 sits at 90 degrees on a still board; cell 2 is half a turn on.
-		AssertAngle(wheel.indexNTargetDegree, wheel.board.eulerAngles.z + 90 + 180);
+		// Cell 0 sits at 90 degrees on a still board: cell 2, and only it, ends at the target.
+		var atTarget = Enumerable.Range(0, cells.Length).Where(i => Math.Abs(Angle(cells[i].transform.eulerAngles.z + 90 - 30f + 180) - 180) < 0.05f);
+		Assert.Equal(new[] { 2 }, atTarget);
 	}
 
 	static GameObject WinnerSample()

@@ -10,7 +10,13 @@ namespace UnityEngine
 		Transform _parent;
 
 		public Vector3 localPosition { get; set; }
-		public Quaternion localRotation { get; set; } = Quaternion.identity;
+		Quaternion _localRotation = Quaternion.identity;
+		// An all-zero rotation assigned to a transform stands for no rotation, as in the engine.
+		public Quaternion localRotation
+		{
+			get { return _localRotation; }
+			set { _localRotation = value.x == 0 && value.y == 0 && value.z == 0 && value.w == 0 ? Quaternion.identity : value; }
+		}
 		public Vector3 localScale { get; set; } = Vector3.one;
 
 		internal Transform root { get { Transform t = this; while (t._parent != null) t = t._parent; return t; } }
