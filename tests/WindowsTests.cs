@@ -159,7 +159,9 @@ public class WindowsTests : IDisposable
 		bool assets = false;
 		loader.GetAssetBundlesReady(new List<string> { "UnderSea" }, () => assets = true);
 		RunUntil(() => assets);
-		Assert.Equal("Wheel(Clone)", loader.InstantiatePrefab("UnderSea", "Wheel").name);
+		var wheel = loader.InstantiatePrefab("UnderSea", "Wheel");
+		Assert.Equal("Wheel(Clone)", wheel.name);
+		Assert.True(wheel.activeInHierarchy);
 		loader.LoadScene("Lobby");
 		Engine.Step(0.01f);
 		Assert.Equal("Lobby", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);

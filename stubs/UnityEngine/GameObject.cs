@@ -9,7 +9,7 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
-		internal bool activeSelfValue = true, keepOnLoad;
+		internal bool activeSelfValue = true, keepOnLoad, prefabAsset;
 		readonly Transform _transform;
 
 		public GameObject(string name)

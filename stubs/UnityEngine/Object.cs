@@ -92,7 +92,7 @@ namespace UnityEngine
 			var go = new GameObject(src.name);
 			map[src] = go;
 			go.tag = src.tag;
-			go.activeSelfValue = src.activeSelf;
+			go.activeSelfValue = src.activeSelf || src.prefabAsset;
 			Transform st = src.transform, t = go.transform;
 			map[st] = t;
 			t.localPosition = st.localPosition; t.localRotation = st.localRotation; t.localScale = st.localScale;

@@ -115,9 +115,10 @@ namespace UnityEngine
 			if (destroyed || !typeof(T).IsAssignableFrom(typeof(GameObject))) return null;
 			if (!prefabs.TryGetValue(name, out GameObject go) || go == null)
 			{
+				// The asset is held inactive so it runs nothing; its instances are active, as it was saved.
 				prefabs[name] = go = new GameObject(name);
 				go.SetActive(false);
-				go.keepOnLoad = true;
+				go.keepOnLoad = go.prefabAsset = true;
 			}
 			return go as T;
 		}
