@@ -251,6 +251,10 @@ public class AppleSlotsTests : IDisposable
 		bool done = false;
 		flow.OnComplete.AddListener(() => done = true);
 		flow.Play(true);
+		// The ad starts on the first frame and ends on a later one: the flow holds until then.
+		Engine.Step(1f / 60);
+		Engine.Step(1f / 60);
+		Assert.False(done);
 		Engine.Run(0.2f);
 		Assert.True(done);
 		Assert.Equal("Level Up", Window("MyMessageBox", "Title"));

@@ -1,5 +1,6 @@
-// Stand-in for an ad network SDK: it never has an ad to show.
+// Stand-in for an ad network SDK: it always has an ad, which is logged and finishes on a later frame.
 using System;
+using UnityEngine;
 
 namespace Ads
 {
@@ -7,14 +8,13 @@ namespace Ads
 	{
 		public static bool IsReady()
 		{
-			UnityEngine.Debug.Log("AdService: no ad to show");
-			return false;
+			return true;
 		}
 
-		// Would play an ad, then call onFinished; with no ad it finishes at once.
 		public static void Show(Action onFinished)
 		{
-			onFinished();
+			Debug.Log("AdService: showing an ad");
+			Engine.Post(onFinished);
 		}
 	}
 }
