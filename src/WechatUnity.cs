@@ -1,8 +1,8 @@
 using UnityEngine;
+using WeChat;
 
 /// <summary>
-/// The WeChat SDK on each platform: the iOS plugin (WechatUnityIOS) on iOS; elsewhere WeChat is not
-/// installed.
+/// The WeChat SDK on each platform: the iOS plugin (WechatUnityIOS) on iOS; elsewhere WeChatApp.
 /// </summary>
 public static class WechatUnity
 {
@@ -12,7 +12,7 @@ public static class WechatUnity
 
 	public static bool IsWechatInstalled()
 	{
-		return OnIOS && WechatUnityIOS.IsWechatInstalled();
+		return OnIOS ? WechatUnityIOS.IsWechatInstalled() : WeChatApp.Installed;
 	}
 
 	public static void SendAuthRequest()
@@ -20,7 +20,7 @@ public static class WechatUnity
 		if (OnIOS) {
 			WechatUnityIOS.SendAuthRequest();
 		} else {
-			Debug.Log("WeChat is not installed");
+			WeChatApp.SendAuthRequest(OnAuthCode);
 		}
 	}
 

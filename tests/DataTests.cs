@@ -5,6 +5,7 @@ using Facebook.Unity;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
+using WeChat;
 using Xunit;
 
 public class DataTests : IDisposable
@@ -96,10 +97,21 @@ public class DataTests : IDisposable
 		Engine.ClickGUI("Log Out");
 		Until(() => AccountData.AccountType == "device");
 		Assert.NotEqual(deviceAccount, SingletonRecordData<AccountRecord>.ID);
+
+		// WeChat binds the new device account; after a log out, it reaches that account again.
+		int wechatAccount = SingletonRecordData<AccountRecord>.ID;
+		Engine.ClickGUI("Log In By Wechat");
+		Until(() => AccountData.AccountType == "wechat");
+		Assert.Equal(wechatAccount, SingletonRecordData<AccountRecord>.ID);
+		Engine.ClickGUI("Log Out");
+		Until(() => AccountData.AccountType == "device");
+		Engine.ClickGUI("Log In By Wechat");
+		Until(() => AccountData.AccountType == "wechat");
+		Assert.Equal(wechatAccount, SingletonRecordData<AccountRecord>.ID);
 	}
 
 	[Fact]
-	public void Job19_BindWidgetShowsFacebookForADeviceAccountWithoutWechat()
+	public void Job19_BindWidgetShowsWechatOrWithoutItFacebookForADeviceAccount()
 	{
 		var widget = new GameObject("BindAccounts").AddComponent<BindAccountsWidget>();
 		widget.btnFacebook = new GameObject("Facebook", typeof(Button)).GetComponent<Button>();
@@ -109,6 +121,11 @@ public class DataTests : IDisposable
 		Assert.False(widget.btnFacebook.gameObject.activeSelf);
 
 		LogIn();
+		Engine.Step(1f / 60);
+		Assert.True(widget.btnWechat.gameObject.activeSelf);
+		Assert.False(widget.btnFacebook.gameObject.activeSelf);
+
+		WeChatApp.Installed = false;
 		Engine.Step(1f / 60);
 		Assert.True(widget.btnFacebook.gameObject.activeSelf);
 		Assert.False(widget.btnWechat.gameObject.activeSelf);
@@ -167,6 +184,7 @@ public class DataTests : IDisposable
 		Until(() => failures.Count == 3);
 		Assert.Equal("NOTIFY: Connection error", failures[2]);
 
+		WeChatApp.Installed = false;
 		AccountData.LoginByWechat(() => failures.Add("ok"), onFailure);
 		Assert.Equal("NOTIFY: WeChat", failures[3]);
 	}

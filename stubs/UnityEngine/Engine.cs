@@ -93,7 +93,7 @@ namespace UnityEngine
 			}
 		}
 
-		// Also clears PlayerPrefs, the bundle cache and the Facebook login, as a fresh start of the app.
+		// Also clears PlayerPrefs, the bundle cache and the Facebook login and installs WeChat, as a fresh start of the app.
 		public static void Reset()
 		{
 			pendingDestroy.Clear();
@@ -108,6 +108,7 @@ namespace UnityEngine
 			Caching.cache.Clear();
 			PlayerPrefs.store.Clear();
 			Facebook.Unity.AccessToken.CurrentAccessToken = null;
+			WeChat.WeChatApp.Installed = true;
 			SceneManagement.SceneManager.Reset();
 			Time.Reset();
 			Screen.width = 720; Screen.height = 1280;
