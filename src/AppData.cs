@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using BestHTTP;
 using LitJson;
+using MyExtension;
 
 /// <summary>
 /// Requests to the current server. A reply is a JSON object; one with an "error" field (the kind:
@@ -29,7 +30,7 @@ public static class AppData
 			var session = SingletonRecordData<GameSessionRecord>.Current;
 			var map = session == null ? null : session.Get("bets_map");
 			for (int i = 0; map != null && i < map.Count; i++) {
-				bets.Add(long.Parse(map[i].ToString()));
+				bets.Add(map[i].ToLong());
 			}
 			return bets;
 		}

@@ -1,7 +1,7 @@
 using System;
-using System.Globalization;
 using System.Text.RegularExpressions;
 using LitJson;
+using MyExtension;
 
 /// <summary>
 /// A record of the server's data, kept as the JSON the server sent. The server names each record's
@@ -58,7 +58,7 @@ public class Record : IComparable<Record>
 		if (value == null) {
 			return 0;
 		}
-		return long.Parse(value.ToString(), CultureInfo.InvariantCulture);
+		return value.ToLong();
 	}
 
 	public int GetInteger(string key)
@@ -72,7 +72,7 @@ public class Record : IComparable<Record>
 		if (value == null) {
 			return false;
 		}
-		return value.IsBoolean ? (bool)value : GetLong(key) != 0;
+		return value.ToBool();
 	}
 
 	/// <summary>
