@@ -10,6 +10,6 @@ public static class DevLoader
 	{
 		Debug.Log("DevLoader: " + scene + " on " + serverName);
 		AppInfo.CurrentServer = serverName;
-		AccountData.LoginByDevice(() => GameSessionData.Join(scene, null, null), null);
+		AccountData.LoginByDevice(() => GameSessionData.Join(scene), null);
 	}
 }

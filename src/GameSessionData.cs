@@ -27,14 +27,9 @@ public static class GameSessionData
 	/// <summary>
 	/// Opens a session of the named game for the signed-in account.
 	/// </summary>
-	public static void Join(string game, Action onSuccess, Action<string, JsonData> onFailure)
+	public static void Join(string game)
 	{
 		var param = new Dictionary<string, string>() { { "game", game } };
-		AppData.Post("game_sessions", param, data => {
-			LocalData.Load();
-			if (onSuccess != null) {
-				onSuccess();
-			}
-		}, onFailure);
+		AppData.Post("game_sessions", param, data => LocalData.Load(), null);
 	}
 }

@@ -68,9 +68,9 @@ public class SymbolPool : MonoBehaviour {
 	public string FindPlaceholderName(List<string> excludeSymbols) {
 		List<string> names = new List<string>();
 		foreach (SymbolPrefab s in symbols) {
-			string name = s.prefab.GetComponent<Symbol>().name;
-			if (s.colSpan == 1 && GetSymbolLength(name) == 1 && !excludeSymbols.Contains(name)) {
-				names.Add(name);
+			Symbol symbol = s.prefab.GetComponent<Symbol>();
+			if (s.colSpan == 1 && symbol.length == 1 && !excludeSymbols.Contains(symbol.name)) {
+				names.Add(symbol.name);
 			}
 		}
 		return names[UnityEngine.Random.Range(0, names.Count)];
