@@ -143,30 +143,21 @@ namespace UnityEngine
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go.transform; } }
 		public override string name { get { return go != null ? go.name : base.name; } set { go.name = value; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
 	}
 
 	public class MonoBehaviour : Component
 	{
-		internal bool enabledSelf = true, awoken, live, started;
-
-		public bool enabled
-		{
-			get { return enabledSelf; }
-			set { if (enabledSelf != value) { enabledSelf = value; if (!destroyed) Refresh(go.activeInHierarchy); } }
-		}
+		internal bool awoken, live, started;
 
 		internal void Refresh(bool active)
 		{
 			if (destroyed) return;
 			if (active && !awoken) { awoken = true; Send("Awake"); if (destroyed) return; }
-			bool want = active && enabledSelf && awoken && !go.destroyed;
+			bool want = active;
 			if (want && !live) { live = true; Send("OnEnable"); }
 			else if (!want && live) { live = false; Send("OnDisable"); }
 			if (!active) Engine.StopRoutines(this);

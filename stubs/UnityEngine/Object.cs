@@ -68,12 +68,6 @@ namespace UnityEngine
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject src = original as GameObject ?? (original is Component oc ? oc.gameObject : null);
-			if (src == null)
-			{
-				Object copy = (Object)original.MemberwiseClone();
-				copy.name = original.name + "(Clone)";
-				return copy;
-			}
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			GameObject root = CloneTree(src, map);
 			root.name = src.name + "(Clone)";
@@ -100,7 +94,6 @@ namespace UnityEngine
 			{
 				if (c is Transform) continue;
 				var nc = (Component)Activator.CreateInstance(c.GetType(), true);
-				if (c is MonoBehaviour mb) ((MonoBehaviour)nc).enabledSelf = mb.enabledSelf;
 				go.Attach(nc);
 				map[c] = nc;
 			}

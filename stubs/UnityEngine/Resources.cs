@@ -38,7 +38,6 @@ namespace UnityEngine
 		public static T Load<T>(string path) where T : Object
 		{
 			Object o = Load(path);
-			if (typeof(T) == typeof(Texture2D) && o is Sprite s) return s.texture as T;
 			return o as T;
 		}
 	}
@@ -47,14 +46,12 @@ namespace UnityEngine
 	{
 		readonly byte[] data;
 		internal TextAsset(byte[] data) { this.data = data; }
-		public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
 		public string text { get { return Decode(data); } }
 		internal static string Decode(byte[] data)
 		{
 			int bom = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;
 			return Encoding.UTF8.GetString(data, bom, data.Length - bom);
 		}
-		public byte[] bytes { get { return data; } }
 		public override string ToString() { return text; }
 	}
 
@@ -101,11 +98,9 @@ namespace UnityEngine
 	public sealed class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
+			return new Sprite { texture = texture, name = texture != null ? texture.name : "" };
 		}
 	}
 

@@ -21,7 +21,7 @@ namespace UnityEngine
 
 		internal Transform root { get { Transform t = this; while (t._parent != null) t = t._parent; return t; } }
 
-		public Transform parent { get { return _parent; } set { SetParent(value, true); } }
+		public Transform parent { get { return _parent; } }
 		public void SetParent(Transform parent) { SetParent(parent, true); }
 		public void SetParent(Transform parent, bool worldPositionStays)
 		{

@@ -9,17 +9,16 @@ namespace UnityEngine.UI
 		public UnityEvent onClick { get; set; } = new UnityEvent();
 		public bool interactable { get; set; } = true;
 
-		// A click reaches onClick only when the button is active, enabled and interactable.
+		// A click reaches onClick only when the button is active and interactable.
 		public void OnPointerClick(PointerEventData eventData)
 		{
-			if (interactable && enabled && gameObject.activeInHierarchy) onClick.Invoke();
+			if (interactable && gameObject.activeInHierarchy) onClick.Invoke();
 		}
 	}
 
 	public class Text : MonoBehaviour
 	{
 		public string text { get; set; } = "";
-		public Color color { get; set; } = new Color(0.196f, 0.196f, 0.196f, 1);
 	}
 
 	public class Image : MonoBehaviour

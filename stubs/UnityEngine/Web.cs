@@ -59,7 +59,6 @@ namespace UnityEngine
 		public bool isDone { get { return done; } }
 		public float progress { get { return done ? 1f : 0f; } }
 		public string error { get { return err; } }
-		public byte[] bytes { get { return data; } }
 		public string text { get { return TextAsset.Decode(data); } }
 		public AssetBundle assetBundle
 		{
