@@ -18,7 +18,8 @@ public class BonusTests : IDisposable
 
 	internal static GameObject Go(string name, Transform parent = null, params Type[] types)
 	{
-		var go = new GameObject(name, types);
+		var go = new GameObject(name);
+		foreach (Type t in types) go.AddComponent(t);
 		if (parent != null) go.transform.SetParent(parent, false);
 		return go;
 	}

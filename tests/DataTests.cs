@@ -114,9 +114,9 @@ public class DataTests : IDisposable
 	public void Job19_BindWidgetShowsWechatOrWithoutItFacebookForADeviceAccount()
 	{
 		var widget = new GameObject("BindAccounts").AddComponent<BindAccountsWidget>();
-		widget.btnFacebook = new GameObject("Facebook", typeof(Button)).GetComponent<Button>();
-		widget.btnWechat = new GameObject("Wechat", typeof(Button)).GetComponent<Button>();
-		widget.btnEmail = new GameObject("Email", typeof(Button)).GetComponent<Button>();
+		widget.btnFacebook = new GameObject("Facebook").AddComponent<Button>();
+		widget.btnWechat = new GameObject("Wechat").AddComponent<Button>();
+		widget.btnEmail = new GameObject("Email").AddComponent<Button>();
 		Engine.Step(1f / 60);
 		Assert.False(widget.btnFacebook.gameObject.activeSelf);
 

@@ -70,7 +70,7 @@ public class HelperTests : IDisposable
 	[Fact]
 	public void TwNumberCountsTheLabelUpFromItsStartToTheTarget()
 	{
-		Text label = new GameObject("Coins", typeof(Text)).GetComponent<Text>();
+		Text label = new GameObject("Coins").AddComponent<Text>();
 		label.text = "100";
 		Helper.twNumber(label, 250, 1f, 40);
 		Assert.Equal("100", label.text);
