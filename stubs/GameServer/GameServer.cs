@@ -15,7 +15,7 @@ public static class GameServer
 {
 	class Account
 	{
-		public int Id, Level = 1, Spins, SessionId;
+		public int Id, Spins, SessionId;
 		public string Type, Email, Password, SocialId;
 		public long Coin = StartCoins, Xp, LastWin;
 	}
@@ -27,7 +27,7 @@ public static class GameServer
 	static readonly object gate = new object();
 	static readonly Random random = new Random();
 	static HttpListener listener;
-	static int port, nextId;
+	static int nextId;
 	static List<Account> accounts;
 	static Dictionary<string, Account> tokens, devices;
 	static HashSet<string> paid;
@@ -36,7 +36,6 @@ public static class GameServer
 	public static void Start(int port)
 	{
 		Stop();
-		GameServer.port = port;
 		accounts = new List<Account>();
 		tokens = new Dictionary<string, Account>();
 		devices = new Dictionary<string, Account>();
@@ -89,7 +88,7 @@ public static class GameServer
 			reply = Route(request.HttpMethod + " " + path, form, account);
 		}
 		if (reply == null) {
-			Send(context, 404, "application/json", Encoding.UTF8.GetBytes(Error("NOTIFY", "Not found", path).ToJsonString()));
+			Send(context, 404, "text/plain", new byte[0]);
 			return;
 		}
 		Send(context, 200, "application/json", Encoding.UTF8.GetBytes(reply.ToJsonString()));
@@ -125,7 +124,6 @@ public static class GameServer
 			var openId = "wx" + form["code"];
 			return Login(accounts.FirstOrDefault(a => a.Type == "wechat" && a.SocialId == openId) ?? Bind(account, "wechat", openId));
 		}
-		if (route.StartsWith("POST login/")) return null;
 		if (account == null) return Error("RELOAD", "Session expired", "Please log in again.");
 		switch (route) {
 		case "GET account":
@@ -133,7 +131,7 @@ public static class GameServer
 		case "POST game_sessions":
 			account.SessionId = ++nextId;
 			account.LastWin = 0;
-			return Records(AccountJson(account), SessionJson(account, form["game"]),
+			return Records(AccountJson(account), SessionJson(account),
 				new JsonObject { ["model"] = "game_type", ["id"] = 1, ["name"] = Room, ["is_room"] = true });
 		case "PUT " + Room + "/spin":
 			return Spin(account, form);
@@ -217,14 +215,11 @@ public static class GameServer
 		account.Coin += win;
 		account.LastWin = win;
 		events.Add(new JsonObject { ["type"] = "win", ["symbols"] = new JsonArray(won.Select(i => (JsonNode)i).ToArray()), ["last_win"] = win });
+		long level = 1 + (account.Xp + cost) / XpPerLevel;
+		if (level > 1 + account.Xp / XpPerLevel) events.Add(new JsonObject { ["type"] = "level_up", ["level"] = level });
 		account.Xp += cost;
-		int level = 1 + (int)(account.Xp / XpPerLevel);
-		if (level > account.Level) {
-			account.Level = level;
-			events.Add(new JsonObject { ["type"] = "level_up", ["level"] = level });
-		}
 		if (++account.Spins % 10 == 0) events.Add(new JsonObject { ["type"] = "ad" });
-		var reply = Records(AccountJson(account), SessionJson(account, null));
+		var reply = Records(AccountJson(account), SessionJson(account));
 		reply["events"] = events;
 		return reply;
 	}
@@ -241,20 +236,16 @@ public static class GameServer
 	static JsonObject AccountJson(Account a)
 	{
 		return new JsonObject {
-			["model"] = "account", ["id"] = a.Id, ["type"] = a.Type, ["name"] = a.Email ?? a.Type + " player " + a.Id,
-			["coin"] = a.Coin, ["level"] = a.Level, ["free_spins"] = 0,
-			["avatar"] = string.Format("http://127.0.0.1:{0}/avatars/{1}.png", port, a.Id)
+			["model"] = "account", ["id"] = a.Id, ["type"] = a.Type, ["coin"] = a.Coin, ["free_spins"] = 0
 		};
 	}
 
-	static JsonObject SessionJson(Account a, string game)
+	static JsonObject SessionJson(Account a)
 	{
-		var session = new JsonObject {
+		return new JsonObject {
 			["model"] = "game_session", ["id"] = a.SessionId, ["game_type_id"] = 1, ["room_type"] = Room,
 			["bets_map"] = new JsonArray(BetsMap.Select(b => (JsonNode)b).ToArray()), ["last_win"] = a.LastWin
 		};
-		if (game != null) session["game"] = game;
-		return session;
 	}
 
 	static JsonObject Records(params JsonObject[] records)
