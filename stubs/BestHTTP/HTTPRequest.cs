@@ -62,14 +62,14 @@ namespace BestHTTP
 	public class HTTPResponse
 	{
 		public int StatusCode { get; private set; }
-		public byte[] Data { get; private set; }
+		readonly byte[] data;
 		public bool IsSuccess { get { return StatusCode >= 200 && StatusCode < 300; } }
-		public string DataAsText { get { return Encoding.UTF8.GetString(Data); } }
+		public string DataAsText { get { return Encoding.UTF8.GetString(data); } }
 
 		public Texture2D DataAsTexture2D {
 			get {
 				var texture = new Texture2D(0, 0);
-				texture.LoadImage(Data);
+				texture.LoadImage(data);
 				return texture;
 			}
 		}
@@ -77,7 +77,7 @@ namespace BestHTTP
 		internal HTTPResponse(int statusCode, byte[] data)
 		{
 			StatusCode = statusCode;
-			Data = data;
+			this.data = data;
 		}
 	}
 }

@@ -15,15 +15,9 @@ namespace Facebook.Unity
 		string RawResult { get; }
 	}
 
-	public interface ILoginResult : IResult
-	{
-		AccessToken AccessToken { get; }
-	}
+	public interface ILoginResult : IResult { }
 
-	public interface IAccessTokenRefreshResult : IResult
-	{
-		AccessToken AccessToken { get; }
-	}
+	public interface IAccessTokenRefreshResult : IResult { }
 
 	public class AccessToken
 	{
@@ -51,7 +45,6 @@ namespace Facebook.Unity
 	{
 		public string Error { get; set; }
 		public string RawResult { get; set; }
-		public AccessToken AccessToken { get; set; }
 	}
 
 	public sealed class FB
@@ -78,7 +71,7 @@ namespace Facebook.Unity
 			if (!IsInitialized) throw new InvalidOperationException("FB.Init has not been called");
 			var token = new AccessToken(Guid.NewGuid().ToString("N"), TestUserId, permissions ?? new string[0]);
 			AccessToken.CurrentAccessToken = token;
-			if (callback != null) callback(new Result { RawResult = token.ToJson(), AccessToken = token });
+			if (callback != null) callback(new Result { RawResult = token.ToJson() });
 		}
 
 		public sealed class Mobile
@@ -86,7 +79,7 @@ namespace Facebook.Unity
 			public static void RefreshCurrentAccessToken(FacebookDelegate<IAccessTokenRefreshResult> callback)
 			{
 				var token = AccessToken.CurrentAccessToken;
-				var result = new Result { AccessToken = token };
+				var result = new Result();
 				if (token == null) {
 					result.Error = "No active access token";
 					result.RawResult = "{\"error\":\"No active access token\"}";
