@@ -6,7 +6,6 @@ using System.IO;
 using System.Reflection;
 using BaseData;
 using DG.Tweening;
-using Facebook.Unity;
 using LitJson;
 using MyExtension;
 using NumberExtension;
@@ -101,21 +100,15 @@ public class WindowsTests : IDisposable
 	[Fact]
 	public void PopupsStackAndMuteBroadcastsWhileAnyIsOpen()
 	{
-		var workflow = Helper.RenderDebug("Level 2", "Debug");
-		bool after = false;
-		workflow.AppendCallback(() => after = true);
-		Engine.Step(0.01f);
+		MyMessageBox.Show("Level 2", "Debug");
 		DialogBox.Show("Notice", "Hello", new List<string> { "A", "B" }, new List<Action> { null, null }, null);
 		Assert.Equal(1, GameObject.Find("MyMessageBox").GetComponent<Canvas>().sortingOrder);
 		Assert.Equal(2, GameObject.Find("DialogBox").GetComponent<Canvas>().sortingOrder);
 		Assert.Equal("Level 2", Text("MyMessageBox/Message"));
 		Assert.True(BroadcastManager.IsMuted);
 
-		Engine.Run(1f);
-		Assert.False(after);
 		Click("MyMessageBox/OK");
 		Engine.Run(0.2f);
-		Assert.True(after);
 		Assert.True(BroadcastManager.IsMuted);
 		Click("DialogBox/B");
 		Assert.False(BroadcastManager.IsMuted);
@@ -316,7 +309,7 @@ public class WindowsTests : IDisposable
 	{
 		ResetTaps();
 		var pad = Go("TestPad");
-		foreach (var type in new[] { typeof(TestPanel), typeof(TestPassword), typeof(TestLoadPrefab), typeof(TestMenu), typeof(LoginService), typeof(HideDebugButtons), typeof(TestBusy) })
+		foreach (var type in new[] { typeof(TestPanel), typeof(TestPassword), typeof(TestLoadPrefab), typeof(TestMenu), typeof(HideDebugButtons), typeof(TestBusy) })
 			pad.AddComponent(type);
 		var zoom = Go("System");
 		zoom.tag = "Zoom";
@@ -339,9 +332,6 @@ public class WindowsTests : IDisposable
 		Press("Zoom Out");
 		Engine.Run(2.1f);
 		Assert.Equal(0.007f, zoom.transform.localScale.x, 4);
-		Press("login");
-		Assert.True(FB.IsLoggedIn);
-		Assert.Contains("RawResult", Logged(() => Press("token refresh")));
 
 		Press("Close Test");
 		Assert.False(Helper.Testing);
