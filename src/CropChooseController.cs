@@ -141,6 +141,7 @@ public class CropChooseController : MonoBehaviour
                     betVegatableControl.SetBetVegatableNum(0);
 
                     renderChoosenCrops(false);
+                    _isShowChoosenCrop = false;
 
                 });
             }

@@ -194,5 +194,8 @@ public class BonusTests : IDisposable
 		Assert.False(crops[0].activeSelf || crops[1].activeSelf);
 		// At the end of its path (within the frame it lands on) as the bet is set.
 		Assert.InRange(icon.position.y, -5.001f, -4.8f);
+		// The guide asked for again next round shows the crops again.
+		controller.RenderChooseGuide(true);
+		Assert.True(crops[0].activeSelf && crops[1].activeSelf);
 	}
 }
