@@ -163,6 +163,7 @@ public class AppleSlotsTests : IDisposable
 		Assert.Equal(SingletonRecordData<AccountRecord>.GetLong("coin"), LocalData.coin);
 		Assert.Empty(Lit());
 		Assert.DoesNotContain(scene.cells, c => c.IsShinning);
+		Assert.True(GameObject.Find("AppleSlots/BtnLobby").GetComponent<Button>().interactable);
 		// The machine takes stakes again after the error: the first one clears the old ones.
 		Click(Panel + "Bet (0)/Button");
 		Assert.Equal("01", Bet(0));

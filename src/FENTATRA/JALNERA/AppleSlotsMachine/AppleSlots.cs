@@ -539,6 +539,7 @@ namespace FENTATRA.JALNERA.AppleSlotsMachine
 		{
 			spinning = false;
 			LocalAppleSlotsData.SysStatus = GameStatus.WaitForCoin;
+			btnToLobby.interactable = true;
 			//Kill all tweenes
 			DOTween.Kill ("appleslots_render_win", false);
 			DOTween.Kill ("appleslots_render_luck", false);
