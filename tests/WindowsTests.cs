@@ -53,6 +53,8 @@ public class WindowsTests : IDisposable
 		Assert.True(events.Exist(new[] { "luck", "spin" }));
 		var data = new Hashtable { { "coin", 12 } }.ToJsonData();
 		Assert.Equal(new List<string> { "coin" }, data.Keys());
+		Assert.Empty(events.Keys());
+		Assert.False(JsonDataExtension.ContainsKey(events, "type"));
 		Assert.Equal(12L, data["coin"].ToLong());
 
 		var label = Go("Coins", null, typeof(Text)).GetComponent<Text>();

@@ -247,7 +247,7 @@ namespace MyExtension
 		/// </summary>
 		public static bool ContainsKey(this JsonData data, string key)
 		{
-			if (data is IDictionary && ((IDictionary)data).Contains(key)){
+			if (data != null && data.IsObject && ((IDictionary)data).Contains(key)){
 				return data[key]!=null;
 			}
 			return false;
@@ -259,7 +259,7 @@ namespace MyExtension
 		public static List<string> Keys(this JsonData data)
 		{
 			var keys = new List<string>();
-			if (data is IDictionary){
+			if (data != null && data.IsObject){
 				foreach(var key in ((IDictionary)data).Keys){
 					keys.Add(key.ToString());
 				}
