@@ -9,8 +9,6 @@ public class Rotate : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        // Resets to 30 on start, which overrides any value set in the Inspector.
-        RotateSpeed = 30;
 	
 	}
 	

@@ -363,6 +363,7 @@ public class WindowsTests : IDisposable
 		var camera = Go("Camera", null, typeof(Camera));
 		camera.AddComponent<AspectRatio>();
 		var spinner = Go("Spinner").AddComponent<Rotate>();
+		spinner.RotateSpeed = 45;
 		var boost = Go("Boost").AddComponent<DragonBoost>();
 		var label = Go("BoostText", null, typeof(Text)).GetComponent<Text>();
 		BonusTests.Set(boost, "txtBoost", label);
@@ -381,7 +382,7 @@ public class WindowsTests : IDisposable
 		Screen.width = 1080;
 		Engine.Run(1f);
 		Assert.Equal(2275 * 3.6f / 1080, camera.GetComponent<Camera>().orthographicSize, 3);
-		Assert.Equal(30f, spinner.transform.eulerAngles.z, 0);
+		Assert.Equal(45f, spinner.transform.eulerAngles.z, 0);
 
 		GameSessionData.rendererMap["spin_ok/dragon_boost"](JsonMapper.ToObject(@"{""boost"": 3}"));
 		Engine.Step(0.01f);
