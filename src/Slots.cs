@@ -257,6 +257,7 @@ public abstract class Slots : MonoBehaviour {
 				var symbol = reels[row].GetSymbol(col);
 				if(symbol == null) {
 					Debug.Log("---");
+					continue;
 				}
 				var symbolName = symbol.name;
 				// A floating copy of the symbol is placed over the cell. BeforeSpin clears these
