@@ -93,8 +93,8 @@ public static class SlotsHelper
                 JsonData pos = linesData[i][j];
                 int reelIndex = int.Parse(pos[0].ToString());
                 int row = int.Parse(pos[1].ToString());
-                // Drops reel indexes at or past the count; a negative index is not filtered here.
-                if (reelIndex < n_of_reels)
+                // Drops reel indexes at or past the count and the extra reels' negative ones.
+                if (reelIndex >= 0 && reelIndex < n_of_reels)
                 {
                     rowSets[reelIndex].Add(row);
                 }
@@ -130,7 +130,7 @@ public static class SlotsHelper
                 JsonData pos = linesData[i][j];
                 int reelIndex = int.Parse(pos[0].ToString());
                 int row = int.Parse(pos[1].ToString());
-                if(reelIndex<n_of_reels){
+                if(reelIndex>=0 && reelIndex<n_of_reels){
 					if(!result[reelIndex].Contains(row)){
 						result[reelIndex].Add(row);
 					}

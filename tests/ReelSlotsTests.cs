@@ -131,6 +131,11 @@ public class ReelSlotsTests : IDisposable
 
 		slots.StopWinRendering();
 		Assert.Equal("", Line(slots, "effects:"));
+
+		// Rows grouped by reel leave out the extra reels' positions (negative indexes).
+		var lines = JsonMapper.ToObject("[[[0,2],[-1,1],[0,1]]]");
+		Assert.Equal(new List<int> { 1, 2 }, SlotsHelper.GetOrderedReelRowData(lines, 5)[0]);
+		Assert.Equal(new List<int> { 2, 1 }, SlotsHelper.GetReelRowData(lines, 5)[0]);
 	}
 
 	[Fact]
