@@ -69,13 +69,16 @@ public class UserAvatar : MonoBehaviour {
   }
 
   static void GetSpirteFromWeb(string path, Action<Sprite, float> handler) {
-    
+      // Only web paths are downloaded; any other path that has no local sprite keeps what is shown.
+      if (AvatarType(path) != "web") {
+        return;
+      }
       HTTPRequest request = new HTTPRequest(
         new Uri(path),
         (req, response) => {
-          // A null response, such as after a connection failure, is ignored, and nothing is
-          // cached.
-          if (response != null) {
+          // A null response, such as after a connection failure, or an error status is ignored,
+          // and nothing is cached.
+          if (response != null && response.IsSuccess) {
             Texture2D webTexture = response.DataAsTexture2D;
             Sprite newSprite = Sprite.Create(webTexture, new Rect(0, 0, webTexture.width, webTexture.height), new Vector2(0.5f, 0.5f));
             // Scales the sprite so its width matches 100 pixels. For example, a 200-pixel-wide
@@ -90,24 +93,22 @@ public class UserAvatar : MonoBehaviour {
   }
 
   /// <summary>
-  /// Classifies a path by its prefix. "N/A" is treated as the default "m001". Substring throws on
-  /// paths shorter than the prefix it checks, such as paths under 5 characters that reach the
-  /// "admin" check.
+  /// Classifies a path by its prefix. "N/A" is treated as the default "m001".
   /// </summary>
   static string AvatarType(string avatarPath) {
     if (avatarPath.Equals("N/A")) {
       avatarPath = "m001";
     }
 
-    if (avatarPath.Substring(0,1) == "m" || avatarPath.Substring(0,1) == "f" || avatarPath.Substring(0,5) == "admin") {
+    if (avatarPath.StartsWith("m") || avatarPath.StartsWith("f") || avatarPath.StartsWith("admin")) {
       return "local";
     }
     
-    if (avatarPath.Substring(0,4) == "http") {
+    if (avatarPath.StartsWith("http")) {
       return "web";
     }
     
-    if (avatarPath.Substring(0,1) == "/") {
+    if (avatarPath.StartsWith("/")) {
       return "fb";
     }
     

@@ -3,7 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using BaseData;
 using DG.Tweening;
 using LitJson;
@@ -214,6 +217,17 @@ public class WindowsTests : IDisposable
 			UserAvatar.Set(second, url);
 			Assert.Equal(200, second.sprite.texture.width);
 			Assert.Equal(0.5f, second.transform.localScale.x);
+
+			// An empty path, a missing local avatar and a web error (from a server that finds nothing) keep the placeholder.
+			var notFound = new TcpListener(IPAddress.Loopback, 0);
+			notFound.Start();
+			notFound.AcceptSocketAsync().ContinueWith(t => t.Result.Send(Encoding.ASCII.GetBytes("HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\n\r\n")));
+			foreach (var path in new[] { "", "f999", "http://" + notFound.LocalEndpoint + "/a.png" }) {
+				UserAvatar.Set(image, path);
+				Engine.Step(1f / 60);
+				Assert.Equal("UnknownAvatar", image.sprite.name);
+			}
+			notFound.Stop();
 		} finally {
 			GameServer.Stop();
 		}
