@@ -34,7 +34,7 @@ public class Reel : MonoBehaviour {
   private int maxSymbolLength;
   private Dictionary<int, Symbol> symbolMap;
   private Dictionary<int, int> symbolSectionMap;
-  private List<CellEffect> cellEffects;
+  private List<CellEffect> cellEffects = new List<CellEffect>();
 
   public int visibleRows = 3;
 

@@ -131,6 +131,13 @@ public class ReelSlotsTests : IDisposable
 
 		slots.StopWinRendering();
 		Assert.Equal("", Line(slots, "effects:"));
+		// A reel with no floating container has no frames to show.
+		var bare = new GameObject("Bare");
+		bare.SetActive(false);
+		var reel = bare.AddComponent<Reel>();
+		reel.symbolPool = slots.reels[0].symbolPool;
+		bare.SetActive(true);
+		reel.RenderWinningFrame(0);
 
 		// Rows grouped by reel leave out the extra reels' positions (negative indexes).
 		var lines = JsonMapper.ToObject("[[[0,2],[-1,1],[0,1]]]");
