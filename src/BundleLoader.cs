@@ -67,6 +67,7 @@ public class BundleLoader: MonoBehaviour {
 				if (!string.IsNullOrEmpty(www.error)) 
 				{
 					Debug.Log (www.error);
+					www.Dispose ();
 					// This stops priming the remaining configs. Their keys stay unchanged, so they
 					// are retried on the next run.
 					break;

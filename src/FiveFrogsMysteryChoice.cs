@@ -31,11 +31,11 @@ public class FiveFrogsMysteryChoice : FiveFrogsBonusChoice
         base.Initialize();
 
         mysteryTitle.SetActive(true);
-        mysteryTitle.transform.rotation = new Quaternion(0, 0, 0, 0);
+        mysteryTitle.transform.rotation = Quaternion.identity;
         mysteryTitle.GetComponent<Image>().color = new Color(255 / 255f, 255 / 255f, 255 / 255f, 255 / 255f);
 
         freeTimes.SetActive(false);
-        freeTimes.transform.rotation = new Quaternion(0, 0, 0, 0);
+        freeTimes.transform.rotation = Quaternion.identity;
 
         freeGameTitle.SetActive(false);
         allWinWithTitle.SetActive(false);
@@ -43,10 +43,10 @@ public class FiveFrogsMysteryChoice : FiveFrogsBonusChoice
 
         mysteryDescription.SetActive(true);
         mysteryDescription.GetComponent<TextMeshProUGUI>().color = ActiveTextColor;
-        mysteryDescription.transform.rotation = new Quaternion(0, 0, 0, 0);
+        mysteryDescription.transform.rotation = Quaternion.identity;
 
         boostsTitle.SetActive(false);
-        boostsTitle.transform.rotation = new Quaternion(0, 0, 0, 0);
+        boostsTitle.transform.rotation = Quaternion.identity;
         for (int i = 0; i < boostList.Length; i++)
         {
             boostList[i].SetActive(false);

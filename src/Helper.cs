@@ -207,7 +207,7 @@ public static class Helper
 
 	/// <summary>
 	/// Uses immediate-mode GUI, so it has to be called from OnGUI every frame. Buttons fill rows
-	/// 1..TestBtnRows and then move to the next column. Row 0 is never used by tests.
+	/// 1..TestBtnRows-1 and then move to the next column. Row 0 is never used by tests.
 	/// </summary>
 	public static void TestAll()
 	{
@@ -221,7 +221,7 @@ public static class Helper
 				_tests[key]();
 			}
 			row += 1;
-			if (row > TestBtnRows) {
+			if (row >= TestBtnRows) {
 				row = 1;
 				col += 1;
 			}

@@ -433,7 +433,7 @@ public abstract class Slots : MonoBehaviour {
 		}
 		// A time of 0 moves the content at once instead of tweening.
 		if(time == 0) {
-			content.localPosition = new Vector2(0, hideY);
+			content.localPosition = new Vector3(content.localPosition.x, hideY, content.localPosition.z);
 		} else {
 			content.DOLocalMoveY (hideY, time);
 		}

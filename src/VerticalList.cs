@@ -30,6 +30,8 @@ public class VerticalList : MonoBehaviour {
         {
             Destroy(child.gameObject);
         }
+        var contentRect = _content.GetComponent<RectTransform>();
+        contentRect.sizeDelta = new Vector2(contentRect.sizeDelta.x, 0);
     }
 
     protected void Post(GameObject newItem)
