@@ -25,7 +25,7 @@ public class CropChooseController : MonoBehaviour
         }
     }
 
-    void Destroy()
+    void OnDestroy()
     {
         foreach(GameObject crop in _crops)
         {
@@ -62,11 +62,11 @@ public class CropChooseController : MonoBehaviour
                 CropChoosen cropChoosen = crop.GetComponent<CropChoosen>();
                 cropChoosen.btnChoose.gameObject.transform.DOScale(1.2f * Vector3.one, 0.5f);
 
-                // The tween sequence only queues the flight; it starts on a later tween update, so
-                // the scale-back below is issued right after the scale-up.
+                // The tween sequence only queues the flight; it starts on a later tween update, and
+                // the scale-back below waits for the scale-up to end.
                 twChooseCrop(vegatable);
 
-                cropChoosen.btnChoose.gameObject.transform.DOScale(Vector3.one, 0.5f);
+                cropChoosen.btnChoose.gameObject.transform.DOScale(Vector3.one, 0.5f).SetDelay(0.5f);
             }
             else
             {

@@ -13,6 +13,8 @@ namespace DG.Tweening
 		public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
 		public static T SetRelative<T>(this T t) where T : Tween { t.relative = true; return t; }
 		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
+		// A root tween waits the delay out in a sequence of its own.
+		public static Tween SetDelay(this Tween t, float delay) { return DOTween.Sequence().AppendInterval(delay).Append(t); }
 
 		// A tween added to a sequence belongs to it; null tweens and callbacks are ignored.
 		public static Sequence Append(this Sequence s, Tween t) { if (t != null) s.Add(s.duration, t, null); return s; }
