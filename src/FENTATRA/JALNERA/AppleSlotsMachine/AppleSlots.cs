@@ -89,7 +89,7 @@ namespace FENTATRA.JALNERA.AppleSlotsMachine
 			cells.Clear ();
 			// Cells are looked up by scene name "Cell (i)" for i from 0 to 23. The ring math
 			// assumes exactly 24 cells in this order.
-			for (int i = 0; i < 24; i++) {
+			for (int i = 0; i < LocalAppleSlotsData.CELL_COUNT; i++) {
 				cells.Add (GameObject.Find (string.Format ("Cell ({0})", i)));
 			}
 			testCell = cells [0].GetComponent<Cell> ();
@@ -341,7 +341,7 @@ namespace FENTATRA.JALNERA.AppleSlotsMachine
 			// adds the target, so the light always stops on the server's position. Example with
 			// RunSteps 200 and CurrentPos 5: 200 + (24 - 205 % 24) = 200 + 11 = 211, and 5 + 211 =
 			// 216 is a multiple of 24; with target 7 the run is 218 steps.
-			RunStep += 24-((RunStep + LocalAppleSlotsData.CurrentPos) % 24);
+			RunStep += LocalAppleSlotsData.CELL_COUNT-((RunStep + LocalAppleSlotsData.CurrentPos) % LocalAppleSlotsData.CELL_COUNT);
 			RunStep += target;
 
 			for (int i = 0; i < RunStep; i++) {
@@ -361,8 +361,8 @@ namespace FENTATRA.JALNERA.AppleSlotsMachine
 				Cell HeadCell = cells [LocalAppleSlotsData.CurrentPos].GetComponent<Cell>();
 				// The tail is LightCount cells behind the head, wrapped onto the 24-cell ring.
 				// Adding 24 first keeps the value from going negative.
-				int tailPos = LocalAppleSlotsData.CurrentPos + 24 - LocalAppleSlotsData.LightCount;
-				tailPos = tailPos % 24;
+				int tailPos = LocalAppleSlotsData.CurrentPos + LocalAppleSlotsData.CELL_COUNT - LocalAppleSlotsData.LightCount;
+				tailPos = tailPos % LocalAppleSlotsData.CELL_COUNT;
 
 				int headPos = LocalAppleSlotsData.CurrentPos;
 				// The waiting steps already shown are counted into both the total and the current
@@ -428,7 +428,7 @@ namespace FENTATRA.JALNERA.AppleSlotsMachine
 			// speeds up and then holds 0.02s.
 			animationTime = CaculateStepTime (100000000, LocalAppleSlotsData.WaitingSteps);
 
-			int tailPos = (LocalAppleSlotsData.CurrentPos + 24 - LocalAppleSlotsData.LightCount) % 24;
+			int tailPos = (LocalAppleSlotsData.CurrentPos + LocalAppleSlotsData.CELL_COUNT - LocalAppleSlotsData.LightCount) % LocalAppleSlotsData.CELL_COUNT;
 			RenderStep (LocalAppleSlotsData.CurrentPos, tailPos, animationTime, true)
 				.OnComplete (OnStepFinished)
 					.SetId("move_one_step");
@@ -442,7 +442,7 @@ namespace FENTATRA.JALNERA.AppleSlotsMachine
 			Cell TailCell = cells [tail].GetComponent<Cell> ();
 			// Also hides the cell just behind the tail, so no lit cell is left behind when the
 			// trail shrinks and the tail moves by two.
-			Cell TailCell2 = cells [(tail+24-1) % 24].GetComponent<Cell> ();
+			Cell TailCell2 = cells [(tail+LocalAppleSlotsData.CELL_COUNT-1) % LocalAppleSlotsData.CELL_COUNT].GetComponent<Cell> ();
 			if (waiting) {
 				if (LocalAppleSlotsData.WaitingSteps == 0) {
 					seq.AppendCallback (() => {PlayStartSound();});
