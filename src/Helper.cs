@@ -344,8 +344,8 @@ public static class Helper
 		int height = Screen.height / TestBtnRows;
 		int width = Screen.width / TestBtnCols;
 		// Each button takes 95% of its grid cell, which leaves a gap between neighbours.
-		int h = (int)((float)height*0.95f);
-		int w = (int)((float)width*0.95f);
+		int h = (int)(height*0.95f);
+		int w = (int)(width*0.95f);
 		return GUI.Button (
 			new Rect (col * width, row * height, w, h), 
 			label);

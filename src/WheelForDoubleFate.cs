@@ -26,7 +26,7 @@ public class WheelForDoubleFate : MonoBehaviour {
 		this.isIntialnized = true;
 
 		for (int i = 0; i < this.choices.Count; i++) {
-			var clone = Instantiate(this.sample, this.sample.transform.position, Quaternion.identity) as GameObject;
+			var clone = Instantiate(this.sample, this.sample.transform.position, Quaternion.identity);
 
 			clone.transform.SetParent(this.board);
 			clone.transform.localScale = new Vector3(1, 1, 1);

@@ -67,7 +67,7 @@ public class WheelForUnderSea : MonoBehaviour {
 
 		//instatiate wheel cells
 		for (int i = 0; i < Choices.Count; i++) {
-			var clone = Instantiate(this.MultipleSample, this.MultipleSample.transform.position, this.MultipleSample.transform.rotation) as GameObject;
+			var clone = Instantiate(this.MultipleSample, this.MultipleSample.transform.position, this.MultipleSample.transform.rotation);
 			clone.transform.SetParent(this.board);
 			clone.transform.localScale = new Vector3(1, 1, 1);
 			clone.transform.Rotate(0, 0, (360f * i / Choices.Count + 11.25f));
@@ -84,7 +84,7 @@ public class WheelForUnderSea : MonoBehaviour {
 
 		//instantiate winner cells
 		for (int i = 0; i < resultData["winners"].Count; i++) {
-			var clone = Instantiate(this.WinnerSample, this.WinnerSample.transform.position, this.WinnerSample.transform.rotation) as GameObject;
+			var clone = Instantiate(this.WinnerSample, this.WinnerSample.transform.position, this.WinnerSample.transform.rotation);
 			// Winner cells hang off this object, not board, so they stay still while the board
 			// spins.
 			clone.transform.SetParent(this.transform);

@@ -46,8 +46,7 @@ namespace FENTATRA.JALNERA.AppleSlotsMachine
         private GameObject effect;
         private void CreateEffect()
         {
-            var go = Instantiate(PrefabShinning, transform.position, PrefabShinning.transform.rotation, transform) as GameObject;
-            effect = go;
+            effect = Instantiate(PrefabShinning, transform.position, PrefabShinning.transform.rotation, transform);
 
             // A local z of -1 places the effect in front of the lamp sprite.
             effect.transform.localPosition = new Vector3(effect.transform.localPosition.x, effect.transform.localPosition.y, -1);
