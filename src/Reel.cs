@@ -589,7 +589,6 @@ public class Reel : MonoBehaviour {
     symbolGO.transform.localScale = new Vector3(1, 1, 1);
     symbolGO.transform.position = this.transform.position + 
       new Vector3(0.0f, firstRow * (symbolPool.cellHeight * scale), 0.0f);
-    string msg = string.Format("name: {0}, y: {1}", name, symbolGO.transform.position.y);
     Symbol symbol = symbolGO.GetComponent<Symbol>();
     if (updateMap) {
       SlotsHelper.OccupyArea(this, firstRow, symbol);

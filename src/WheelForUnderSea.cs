@@ -121,9 +121,6 @@ public class WheelForUnderSea : MonoBehaviour {
 	}
 
 	protected virtual void RenderWinnerItem (JsonData resultData, GameObject clone) {
-		Text nameLabel = clone.GetComponentInChildren<Text>();
-		Image profileImg = clone.GetComponentInChildren<Image>();
-
 		WinnerButton winnerButton = clone.GetComponentInChildren<WinnerButton>();
 		winnerButton.renderStatus( resultData);
 	}

@@ -358,7 +358,6 @@ namespace FENTATRA.JALNERA.AppleSlotsMachine
 					LocalAppleSlotsData.CurrentPos = 0;
 				}
 				//step in
-				Cell HeadCell = cells [LocalAppleSlotsData.CurrentPos].GetComponent<Cell>();
 				// The tail is LightCount cells behind the head, wrapped onto the 24-cell ring.
 				// Adding 24 first keeps the value from going negative.
 				int tailPos = LocalAppleSlotsData.CurrentPos + LocalAppleSlotsData.CELL_COUNT - LocalAppleSlotsData.LightCount;
@@ -420,7 +419,6 @@ namespace FENTATRA.JALNERA.AppleSlotsMachine
 				Debug.Log("--MoveOneStep: --"+spinning);
 			}
 			float animationTime;
-			Cell HeadCell = cells [LocalAppleSlotsData.CurrentPos].GetComponent<Cell> ();
 
 			one_step_finished = false;
 			LocalAppleSlotsData.MoveOneStep ();

@@ -61,17 +61,15 @@ namespace FENTATRA.JALNERA.AppleSlotsMachine
 				// Bets are locked while a spin runs or auto-spin is on. A fast click and a normal
 				// click send different flags to AdjustBetConfig.
 				if (LocalAppleSlotsData.SysStatus != GameStatus.Running && !LocalData.isAutoSpin) {
-					int s = this.cellIndex;
 					MasterAudio.FireCustomEvent("appslots_stop_play");
-					MasterAudio.FireCustomEvent("bet_" + s);
+					MasterAudio.FireCustomEvent("bet_" + this.cellIndex);
 					LocalAppleSlotsData.AdjustBetConfig(this.cellIndex, true);
 				}
 			});
 			betButton.GetComponent<FastClick>().OnNomalClick.AddListener (delegate {
 				if (LocalAppleSlotsData.SysStatus != GameStatus.Running && !LocalData.isAutoSpin) {
-					int s = this.cellIndex;
 					MasterAudio.FireCustomEvent("appslots_stop_play");
-					MasterAudio.FireCustomEvent("bet_" + s);
+					MasterAudio.FireCustomEvent("bet_" + this.cellIndex);
 					LocalAppleSlotsData.AdjustBetConfig(this.cellIndex, false);
 				}
 			});
