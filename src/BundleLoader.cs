@@ -59,7 +59,7 @@ public class BundleLoader: MonoBehaviour {
 			// than the baked one.
 			if(!PlayerPrefs.HasKey("initial_"+config.name ) || PlayerPrefs.GetInt("initial_"+config.name )<config.version) {
 				
-				string bundlePath = "file://"+System.IO.Path.Combine(Application.streamingAssetsPath, "Bundles/"+ config.name + ".assetBundle");
+				string bundlePath = "file://"+System.IO.Path.Combine(Application.streamingAssetsPath, "Bundles/"+ config.name + BundleFileSuffix);
 				WWW www = WWW.LoadFromCacheOrDownload(bundlePath, config.version);
 				yield return www;
 				
