@@ -68,7 +68,7 @@ public class AppleSlotsTests : IDisposable
 	}
 
 	[Fact]
-	public void Job7_Stakes()
+	public void Stakes()
 	{
 		Build();
 		Assert.Equal("x100", GameObject.Find(Panel + "Bet (0)/Pay").GetComponent<Text>().text);
@@ -91,7 +91,7 @@ public class AppleSlotsTests : IDisposable
 	}
 
 	[Fact]
-	public void Job8_SpinStopsWhereTheServerSaysAndPaysWhatItSays()
+	public void SpinStopsWhereTheServerSaysAndPaysWhatItSays()
 	{
 		Build();
 		var spins = Record("spin");
@@ -133,7 +133,7 @@ public class AppleSlotsTests : IDisposable
 	}
 
 	[Fact]
-	public void Job8_NoStakeAndTooFewCoinsGiveTheirMessages()
+	public void NoStakeAndTooFewCoinsGiveTheirMessages()
 	{
 		Build();
 		Click(Spin);
@@ -152,7 +152,7 @@ public class AppleSlotsTests : IDisposable
 	}
 
 	[Fact]
-	public void Job8_ServerErrorResetsTheLampsAndShowsTheError()
+	public void ServerErrorResetsTheLampsAndShowsTheError()
 	{
 		Build();
 		Click(Panel + "BetAll");
@@ -187,7 +187,7 @@ public class AppleSlotsTests : IDisposable
 	}
 
 	[Fact]
-	public void Job9_LongHoldSpinsOnAutoUntilStopped()
+	public void LongHoldSpinsOnAutoUntilStopped()
 	{
 		Build();
 		var spins = Record("spin");
@@ -210,7 +210,7 @@ public class AppleSlotsTests : IDisposable
 	}
 
 	[Fact]
-	public void Job10_LobbyEndsTheSpinAndLoadsTheLobby()
+	public void LobbyEndsTheSpinAndLoadsTheLobby()
 	{
 		Build();
 		var spins = Record("spin");
@@ -228,7 +228,7 @@ public class AppleSlotsTests : IDisposable
 	}
 
 	[Fact]
-	public void Job25_MainScreenButtonsLockWhileTheSpinPlays()
+	public void MainScreenButtonsLockWhileTheSpinPlays()
 	{
 		Build();
 		var spinButton = GameObject.Find(Spin).GetComponent<Button>();
@@ -244,7 +244,7 @@ public class AppleSlotsTests : IDisposable
 	}
 
 	[Fact]
-	public void Job28_LevelUpShowsItsLevelAndTheAdGoesOn()
+	public void LevelUpShowsItsLevelAndTheAdGoesOn()
 	{
 		Build();
 		var events = JsonMapper.ToObject("[{\"type\":\"ad\"},{\"type\":\"level_up\",\"level\":3}]");

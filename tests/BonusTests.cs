@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 11-14: the bonus wheels, the Five Frogs cards and the crop chooser, built as a scene holds them.
+// The bonus wheels, the Five Frogs cards and the crop chooser, built as a scene holds them.
 public class BonusTests : IDisposable
 {
 	public BonusTests() { Engine.Reset(); AppInfo.Locale = "en"; }

@@ -37,7 +37,7 @@ public class DataTests : IDisposable
 	}
 
 	[Fact]
-	public void Job17_UnpaidReceiptStaysSavedAndIsSentAgain()
+	public void UnpaidReceiptStaysSavedAndIsSentAgain()
 	{
 		LogIn();
 		long coins = LocalData.coin;
@@ -56,7 +56,7 @@ public class DataTests : IDisposable
 	}
 
 	[Fact]
-	public void Job18_LoginServiceInitsLogsInAndRefreshesTheToken()
+	public void LoginServiceInitsLogsInAndRefreshesTheToken()
 	{
 		new GameObject("LoginService").AddComponent<LoginService>();
 		var log = new StringWriter();
@@ -82,7 +82,7 @@ public class DataTests : IDisposable
 	}
 
 	[Fact]
-	public void Job19_LogInByDeviceThenByEmailThenLogOut()
+	public void LogInByDeviceThenByEmailThenLogOut()
 	{
 		new GameObject("TestAccounts").AddComponent<TestAccounts>();
 		LogIn();
@@ -111,7 +111,7 @@ public class DataTests : IDisposable
 	}
 
 	[Fact]
-	public void Job19_BindWidgetShowsWechatOrWithoutItFacebookForADeviceAccount()
+	public void BindWidgetShowsWechatOrWithoutItFacebookForADeviceAccount()
 	{
 		var widget = new GameObject("BindAccounts").AddComponent<BindAccountsWidget>();
 		widget.btnFacebook = new GameObject("Facebook").AddComponent<Button>();
@@ -141,7 +141,7 @@ public class DataTests : IDisposable
 	}
 
 	[Fact]
-	public void Job22_RecordsByNameAndIdMessagesAndRanks()
+	public void RecordsByNameAndIdMessagesAndRanks()
 	{
 		GameTypeData.Update(JsonMapper.ToObject("[{\"id\":1,\"name\":\"apple_slots\",\"is_room\":true},{\"id\":2,\"name\":\"five_frogs\",\"is_room\":false}]"));
 		Assert.True(GameTypeData.Get("apple_slots").isRoom);

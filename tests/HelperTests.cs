@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 29: the Helper utilities the other jobs rest on, driven frame by frame.
+// The Helper utilities the game rests on, driven frame by frame.
 public class HelperTests : IDisposable
 {
 	public HelperTests() { Engine.Reset(); }

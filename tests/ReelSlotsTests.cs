@@ -7,7 +7,7 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1-6: the reel machine of the Slots scene, built and spun through SlotsScene.
+// The reel machine of the Slots scene, built and spun through SlotsScene.
 public class ReelSlotsTests : IDisposable
 {
 	const string Result = "[[\"A\",\"B\",\"C\"],[\"A\",\"T\",\"T_1\"],[\"D\",\"C\",\"B\"],[\"B\",\"D\",\"C\"],[\"C\",\"A\",\"D\"]]";

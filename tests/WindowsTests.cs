@@ -16,7 +16,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 15, 16, 20, 21, 23, 24, 26-28: windows, number text, bundles, avatars, view model, debug panel, small parts.
+// Windows, number text, bundles, avatars, view model, debug panel, small parts.
 public class WindowsTests : IDisposable
 {
 	public WindowsTests()
