@@ -8,20 +8,20 @@ public class ColossalSlotsLayout : SlotsLayout
   /// </summary>
   protected override void SetupPosition()
   {
-    var x90 = slots.reels[1].transform.position.x - slots.reels[0].transform.position.x;
+    var dx = slots.reels[1].transform.position.x - slots.reels[0].transform.position.x;
     var x0 = slots.reels[0].transform.position.x;
     var y0 = slots.reels[0].transform.position.y;
     for (var i = 1; i < 5; i++)
     {
-      slots.reels[i].transform.position = new Vector3(x0 + i * x90, y0);
+      slots.reels[i].transform.position = new Vector3(x0 + i * dx, y0);
     }
 
-    var x90_2 = slots.reels[6].transform.position.x - slots.reels[5].transform.position.x;
+    var dx_2 = slots.reels[6].transform.position.x - slots.reels[5].transform.position.x;
     var x0_2 = slots.reels[5].transform.position.x;
     var y0_2 = slots.reels[5].transform.position.y;
     for (var i = 1; i < 5; i++)
     {
-      slots.reels[5+i].transform.position = new Vector3(x0_2 + i * x90_2, y0_2);
+      slots.reels[5+i].transform.position = new Vector3(x0_2 + i * dx_2, y0_2);
     }
   }
 }
