@@ -109,7 +109,7 @@ public class AppleSlotsTests : IDisposable
 			for (int i = 0; i < luck["result"].Count; i++) Assert.True(scene.cells[(int)luck["result"][i]].IsShinning);
 		var won = wins.Single()["symbols"];
 		Assert.Equal(Enumerable.Range(0, won.Count).Select(i => (int)won[i]), BetsShining());
-		long lastWin = (long)(int)wins.Single()["last_win"];
+		long lastWin = (int)wins.Single()["last_win"];
 		Assert.Equal(lastWin, LocalData.lastWin);
 		Assert.Equal(SingletonRecordData<AccountRecord>.GetLong("coin"), LocalData.coin);
 
