@@ -54,9 +54,9 @@ public class WheelForDoubleFate : MonoBehaviour {
 
 	private void RenderItem (int index, GameObject clone) {
 		var containner = clone.GetComponent<Text>();
-		var self = clone.transform.FindChild("Image").GetComponent<Image>();
+		var image = clone.transform.FindChild("Image").GetComponent<Image>();
 		containner.text = string.Format("x{0}", this.choices[index]);
 		// Sprites alternate by slot parity, so images needs at least two entries.
-		self.sprite = this.images[index % 2];
+		image.sprite = this.images[index % 2];
 	}
 }
