@@ -27,11 +27,11 @@ public class UserAvatar : MonoBehaviour {
         spriteRenderer.transform.localScale = new Vector3(ratio, ratio, ratio);
       }
     } else {
-      GetSpirteFromWeb(avatarPath, (Sprite sprite2, float ratio) => {
+      GetSpirteFromWeb(avatarPath, (Sprite webSprite, float ratio) => {
         // Unity objects compare equal to null after they are destroyed, so this skips renderers
         // that were destroyed before the download finished.
         if (spriteRenderer != null) {
-          spriteRenderer.sprite = sprite2;
+          spriteRenderer.sprite = webSprite;
           spriteRenderer.transform.localScale = new Vector3(ratio, ratio, ratio);
         }
       });
@@ -49,9 +49,9 @@ public class UserAvatar : MonoBehaviour {
     } else {
       // Shows a placeholder sprite while the download is pending.
       image.sprite = Resources.Load<Sprite>("UnknownAvatar");
-      GetSpirteFromWeb(avatarPath, (Sprite sprite2, float ratio) => {
+      GetSpirteFromWeb(avatarPath, (Sprite webSprite, float ratio) => {
         if (image != null) {
-          image.sprite = sprite2;
+          image.sprite = webSprite;
         }
       });
     }
